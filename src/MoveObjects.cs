@@ -1,0 +1,43 @@
+/*
+ * Decodes a batch of position updates and appends them to objectsList in stream order: for each
+ * object, its id, x and y via ReadHFloat, and a velocity via ReadVec2Half.
+ */
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MoveObjects : Packet
+{
+    public int count = 0;
+    public List<ObjectStruct> objectsList = new List<ObjectStruct>();
+
+
+    public struct ObjectStruct
+    {
+        public int id;
+        public float x, y;
+        public Vector2 velocity;
+        public float yVelocity;
+    }
+
+    public MoveObjects()
+    {
+
+    }
+
+    public override void ReadImpl()
+    {
+        // count keeps the announced number of records; it equals objectsList.Count only after a
+        // complete read.
+        count = ReadH();
+        for (int i = 0; i < count; i++)
+        {
+            ObjectStruct tmp = new ObjectStruct();
+            tmp.id = ReadD();
+            tmp.x = ReadHFloat();
+            tmp.y = ReadHFloat();
+            tmp.velocity = ReadVec2Half();
+            objectsList.Add(tmp);
+        }
+    }
+}
