@@ -1,0 +1,161 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+
+namespace Tests.Support;
+
+/// <summary>Runs a program beside the tests (host.dll or Server.dll) and talks to it over its standard streams.</summary>
+public abstract class ChildProcess : IDisposable
+{
+    protected readonly Process process;
+    readonly StringBuilder errors = new StringBuilder();
+    readonly BlockingQueue lines = new BlockingQueue();
+
+    protected ChildProcess(string dll, string arguments, IDictionary<string, string> environment = null)
+    {
+        var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, dll)}\" {arguments}")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            UseShellExecute = false,
+            WorkingDirectory = AppContext.BaseDirectory,
+        };
+        foreach (var pair in environment ?? new Dictionary<string, string>())
+            start.Environment[pair.Key] = pair.Value;
+        process = Process.Start(start);
+        process.OutputDataReceived += (_, e) => lines.Add(e.Data);
+        process.ErrorDataReceived += (_, e) => { if (e.Data != null) lock (errors) errors.AppendLine(e.Data); };
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+    }
+
+    /// <summary>Everything the program wrote to standard error so far (the game's log).</summary>
+    public string Log { get { lock (errors) return errors.ToString(); } }
+
+    /// <summary>The next line of standard output, or null when the program ended or the time ran out.</summary>
+    protected string ReadLine(TimeSpan timeout) => lines.Take(timeout);
+
+    public virtual void Dispose()
+    {
+        try { if (!process.HasExited) process.Kill(true); } catch (InvalidOperationException) { }
+        process.WaitForExit(5000);
+        process.Dispose();
+    }
+
+    sealed class BlockingQueue
+    {
+        readonly Queue<string> items = new Queue<string>();
+        bool ended;
+
+        public void Add(string line)
+        {
+            lock (items)
+            {
+                if (line == null) ended = true; else items.Enqueue(line);
+                Monitor.PulseAll(items);
+            }
+        }
+
+        public string Take(TimeSpan timeout)
+        {
+            var until = DateTime.UtcNow + timeout;
+            lock (items)
+            {
+                while (items.Count == 0 && !ended)
+                {
+                    var left = until - DateTime.UtcNow;
+                    if (left <= TimeSpan.Zero || !Monitor.Wait(items, left)) return null;
+                }
+                return items.Count > 0 ? items.Dequeue() : null;
+            }
+        }
+    }
+}
+
+/// <summary>The stand-in servers (stubs/Server) on free ports of this machine.</summary>
+public sealed class ServerProcess : ChildProcess
+{
+    public readonly int HttpPort, GamePort;
+
+    ServerProcess(int httpPort, int gamePort, IDictionary<string, string> environment)
+        : base("Server.dll", $"--http-port {httpPort} --game-port {gamePort}", environment)
+    {
+        HttpPort = httpPort;
+        GamePort = gamePort;
+        string line;
+        while ((line = ReadLine(TimeSpan.FromSeconds(30))) != null && !line.StartsWith("listening")) { }
+        if (line == null) throw new InvalidOperationException("server did not start: " + Log);
+    }
+
+    public static ServerProcess Start(IDictionary<string, string> environment = null) =>
+        new ServerProcess(FreePort(), FreePort(), environment);
+
+    /// <summary>WWW_HOST_MAP that sends the game's server list request to this server.</summary>
+    public string HostMap => $"serverlist.example=http://127.0.0.1:{HttpPort}";
+
+    static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+}
+
+/// <summary>One player: the game started through host.dll with its own data folder, driven by typed commands.</summary>
+public sealed class GameClient : ChildProcess
+{
+    public readonly string DataFolder;
+
+    GameClient(string dataFolder, IDictionary<string, string> environment)
+        : base("host.dll", $"--data \"{dataFolder}\"", environment)
+    {
+        DataFolder = dataFolder;
+    }
+
+    /// <summary>Starts a player; with a server its list is fetched from it, else no server is reachable.</summary>
+    public static GameClient Start(ServerProcess server = null, string dataFolder = null, bool tutorialDone = true)
+    {
+        dataFolder ??= Directory.CreateTempSubdirectory("player").FullName;
+        var environment = new Dictionary<string, string>();
+        environment["WWW_HOST_MAP"] = server != null ? server.HostMap : "serverlist.example=http://127.0.0.1:9";
+        var client = new GameClient(dataFolder, environment);
+        if (tutorialDone && client.Screen().Contains("Skip"))
+            client.Do("click SkipButton");
+        return client;
+    }
+
+    /// <summary>Sends one command and returns what it printed before its [ok]; fails on [error].</summary>
+    public string Do(string command)
+    {
+        process.StandardInput.WriteLine(command);
+        process.StandardInput.Flush();
+        var output = new StringBuilder();
+        string line;
+        while ((line = ReadLine(TimeSpan.FromSeconds(60))) != null)
+        {
+            if (line == "[ok]") return output.ToString();
+            if (line.StartsWith("[error]")) throw new InvalidOperationException(command + ": " + line + "\n" + Log);
+            output.AppendLine(line);
+        }
+        throw new TimeoutException(command + ": no answer\n" + Log);
+    }
+
+    public string Screen() => Do("screen");
+
+    /// <summary>Runs frames until the screen holds the text, for at most the given seconds.</summary>
+    public string WaitFor(string text, double seconds = 15)
+    {
+        string screen = Screen();
+        for (double waited = 0; !screen.Contains(text) && waited < seconds; waited += 0.25)
+        {
+            Do("wait 0.25");
+            screen = Screen();
+        }
+        if (!screen.Contains(text)) throw new TimeoutException($"'{text}' not shown:\n{screen}\n{Log}");
+        return screen;
+    }
+}
