@@ -82,7 +82,7 @@ public class AccountLinker {
     }
     
     /// <summary>
-    /// Performs the chosen link action. Success needs both a RESULT_OK result and a GameAccountInfo
+    /// Performs the chosen link action. Success needs both a RESULT_LINKED result and a GameAccountInfo
     /// packet, in either order.
     /// </summary>
     private class AccountLinkAddHandler {
@@ -130,8 +130,8 @@ public class AccountLinker {
             resultLevel = result.level;
             resultToken = result.accountAccessKey;
 
-            // Any result other than RESULT_OK fails at once, without waiting for the account info.
-            if (result.result == LinkAccountResult.ResultType.RESULT_OK) {
+            // Any result other than RESULT_LINKED fails at once, without waiting for the account info.
+            if (result.result == LinkAccountResult.ResultType.RESULT_LINKED) {
                 resultOk = true;
                 this.CheckReceiveGameAccountInfo();
             } else {

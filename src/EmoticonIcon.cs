@@ -18,11 +18,11 @@ public class EmoticonIcon : MonoBehaviour
   }
 
   /// <summary>
-  /// Standart is always available: its count is fixed at 1 and updates stop.
+  /// Default is always available: its count is fixed at 1 and updates stop.
   /// </summary>
   void Update()
   {
-    if (skin == MassSkin.Standart)
+    if (skin == MassSkin.Default)
     {
       count = 1;
       this.enabled = false;

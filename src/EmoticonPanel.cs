@@ -18,12 +18,12 @@ public class EmoticonPanel : MonoBehaviour
 
   void Awake()
   {
-    // Expects exactly one Standart icon among the children; without one, defaultIcon stays null
+    // Expects exactly one Default icon among the children; without one, defaultIcon stays null
     // and reselecting fails.
     allIcons = GetComponentsInChildren<EmoticonIcon>();
     foreach (var item in allIcons)
     {
-      if (item.skin == MassSkin.Standart)
+      if (item.skin == MassSkin.Default)
       {
         defaultIcon = item;
         break;

@@ -15,7 +15,7 @@ public class RequestAction : INetOutPacket
     private BlobAction action;
     private int skinId;
 
-    public RequestAction(Vector2 world, BlobAction act, int skinId)
+    public RequestAction(Vector2 world, BlobAction act, int skinId = 0)
     {
         worldPoint = new Vector2(world.x, world.y);
         action = act;

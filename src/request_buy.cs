@@ -56,10 +56,5 @@ public class RequestBuy : INetOutPacket
 
 public enum GoodType
 {
-    Skin, Smile, Boost
-}
-
-public enum BoostType
-{
-    Mass, Union
+    Skin, Smile, Boost, CoinsVideo, Coins
 }

@@ -30,9 +30,9 @@ static class Shop
 
     static Shop()
     {
-        for (int i = 1; i <= 12; i++) Goods.Add(new Good(Smile, i, 20, 10, 0, 0));
+        for (int i = 1; i <= 4; i++) Goods.Add(new Good(Smile, i, 20, 10, 0, 0));
         // Skins are unlocked for Config.UNLOCK_TIME (8 h) after a watched video, at no coin price.
-        for (int i = 1; i <= 40; i++) Goods.Add(new Good(Skin, i, 0, 0, 28800, 0));
+        for (int i = 1; i <= 4; i++) Goods.Add(new Good(Skin, i, 0, 0, 28800, 0));
     }
 
     public static Good Find(int type, int id) { return Goods.Find(g => g.Type == type && g.Id == id); }

@@ -1,0 +1,27 @@
+// Stand-in for Unity Analytics (UnityEngine.Analytics): events are logged with their data, not sent.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Analytics
+{
+    public enum AnalyticsResult
+    {
+        Ok
+    }
+
+    public static class Analytics
+    {
+        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        {
+            string data = eventData == null ? "" : string.Join(", ", eventData.Select(kv => kv.Key + "=" + kv.Value));
+            Debug.Log("Analytics.CustomEvent " + customEventName + " {" + data + "}");
+            return AnalyticsResult.Ok;
+        }
+
+        public static AnalyticsResult Transaction(string productId, decimal amount, string currency)
+        {
+            Debug.Log("Analytics.Transaction " + productId + " " + amount + " " + currency);
+            return AnalyticsResult.Ok;
+        }
+    }
+}
