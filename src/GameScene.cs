@@ -107,7 +107,8 @@ public static class GameScene
 		go.AddComponent<AccountManager>();
 		go.AddComponent<AchievementManager>();
 		go.AddComponent<PurchaseManager>();
-		go.AddComponent<VideoAdsManager>();
+		VideoAdsManager ads = go.AddComponent<VideoAdsManager>();
+		ads.UnityAndroidAppID = ads.UnityIOSAppID = "standin-game-id";
 		go.AddComponent<Spawner>();
 		MouseInputManager mouse = go.AddComponent<MouseInputManager>();
 		GameBoardBase board = go.AddComponent<GameBoardBase>();
@@ -135,8 +136,8 @@ public static class GameScene
 		board.TopBorder = Border("TopBorder", go.transform, 0, 500, new Vector2(100000, 1));
 		board.BottomBorder = Border("BottomBorder", go.transform, 0, -500, new Vector2(100000, 1));
 		board.foodMaterials = new[] { Mat("Food") };
-		MassSkin[] skins = (MassSkin[])Enum.GetValues(typeof(MassSkin));
-		board.massMaterials = Array.ConvertAll(skins, s => new MassMaterial { Name = s.ToString(), skin = s, material = Mat("Mass" + s) });
+		board.massMaterials = Array.ConvertAll((MassSkin[])Enum.GetValues(typeof(MassSkin)),
+			skin => new MassMaterial { Name = skin.ToString(), skin = skin, material = Mat("Mass" + skin) });
 		return go;
 	}
 
@@ -260,7 +261,7 @@ public static class GameScene
 		start.NickInput = Field("NickInput", t, 0, 220);
 		start.NickInput.onEndEdit.AddListener(text => start.OnNickChange());
 		Button play = Btn("PlayButton", t, "@Main_Play", start.OnPlayClick, 0, 160, false);
-		start.playButtonText = play.GetComponentInChildren<Text>();
+		start.playButtonText = play.GetComponentInChildren<Text>(true);
 		Button spectate = Btn("SpectateButton", t, "@Main_Spectate", start.OnSpectrateClick, 0, 110);
 		Button friends = Btn("FriendsButton", t, "@Main_Friends", start.FriendsClick, -200, 60);
 		Button clan = Btn("ClanButton", t, "@Main_Clan", start.ClanClick, 0, 60);
@@ -273,8 +274,9 @@ public static class GameScene
 		GameObject list = Node("ServersList", t, 0, -150, 500, 300);
 		servers = list.AddComponent<ServersListPanel>();
 		servers.TabsRoot = Node("ServerTabs", list.transform, 0, 130, 500, 40);
-		servers.DefaultTab = TabOf<ServerTab>("FFATab", servers.TabsRoot.transform, -100);
-		((ServerTab)servers.DefaultTab).roomType = RoomType.FFA;
+		ServerTab ffa = TabOf<ServerTab>("FFATab", servers.TabsRoot.transform, -100);
+		ffa.roomType = RoomType.FFA;
+		servers.DefaultTab = ffa;
 		TabOf<ServerTab>("TeamTab", servers.TabsRoot.transform, 100).roomType = RoomType.Team;
 		servers.PageRoot = Node("ServerLines", list.transform, 0, -20, 500, 240);
 		servers.SelectFrame = Img("ServerSelectFrame", list.transform, 0, 0, 500, 30);
@@ -362,9 +364,9 @@ public static class GameScene
 		AccountMergePopup merge = Window<AccountMergePopup>("AccountMergePopup", canvas);
 		Label("MergeTitle", merge.transform, "@Accounts_MergeTitle", 0, 100);
 		merge.acceptLocalButton = Btn("AcceptLocalButton", merge.transform, "", null, 0, 40);
-		merge.acceptLocalText = merge.acceptLocalButton.GetComponentInChildren<Text>();
+		merge.acceptLocalText = merge.acceptLocalButton.GetComponentInChildren<Text>(true);
 		merge.acceptRemoteButton = Btn("AcceptRemoteButton", merge.transform, "", null, 0, -10);
-		merge.acceptRemoteText = merge.acceptRemoteButton.GetComponentInChildren<Text>();
+		merge.acceptRemoteText = merge.acceptRemoteButton.GetComponentInChildren<Text>(true);
 		merge.cancelButton = Btn("MergeCancelButton", merge.transform, "@Misc_Cancel", null, 0, -60);
 		merge.closeButton = Btn("MergeCloseButton", merge.transform, "@Misc_Close", null, 200, 100);
 
@@ -400,8 +402,7 @@ public static class GameScene
 		GameObject tabs = Node("ShopTabs", t, 0, 270, 800, 40);
 		ShopTabManager manager = tabs.AddComponent<ShopTabManager>();
 		manager.TabsRoot = tabs;
-		ShopTab.ShopTabType[] types = (ShopTab.ShopTabType[])Enum.GetValues(typeof(ShopTab.ShopTabType));
-		foreach (ShopTab.ShopTabType type in types)
+		foreach (ShopTab.ShopTabType type in Enum.GetValues(typeof(ShopTab.ShopTabType)))
 		{
 			ShopTab tab = TabOf<ShopTab>(type + "Tab", tabs.transform, 200 * (int)type - 300);
 			tab.Type = type;
@@ -439,7 +440,7 @@ public static class GameScene
 		}
 		Button buyAll = Btn("BuyAllSkinsButton", page, "", skins.UnlockAllSkins, 0, -200);
 		skins.BuyButton = buyAll.gameObject;
-		skins.BuyButtonText = buyAll.GetComponentInChildren<Text>();
+		skins.BuyButtonText = buyAll.GetComponentInChildren<Text>(true);
 
 		page = manager.SmilesPage.transform;
 		foreach (MassSkin smile in Enum.GetValues(typeof(MassSkin)))
@@ -619,6 +620,8 @@ public static class GameScene
 		Label("RatingsText", manager.RatingsPage.transform, "@Clan_TabRatings");
 		manager.LoadingPage = Node("LoadingPage", t, 0, -40, 1000, 560);
 		Label("ClanLoadingText", manager.LoadingPage.transform, "@Misc_Loading");
+		manager.RatingsPage.SetActive(false);
+		manager.LoadingPage.SetActive(false);
 
 		GameObject dissolve = Img("ClanDissolvePopup", t, 0, 0, 400, 200).gameObject;
 		ClanDissolvePopup dissolvePopup = dissolve.AddComponent<ClanDissolvePopup>();
@@ -946,7 +949,7 @@ public static class GameScene
 		T item = go.AddComponent<T>();
 		item.price = price;
 		item.buyButton = Btn(buyName, go.transform, price > 0 ? price.ToString() : label, null, 350, 0, false);
-		item.priceText = item.buyButton.GetComponentInChildren<Text>();
+		item.priceText = item.buyButton.GetComponentInChildren<Text>(true);
 		return item;
 	}
 

@@ -116,16 +116,17 @@ public sealed class GameClient : ChildProcess
         DataFolder = dataFolder;
     }
 
-    /// <summary>Starts a player; with a server its list is fetched from it, else no server is reachable.</summary>
+    /// <summary>Starts a player; with a server its list is fetched from it, else no server is reachable.
+    /// tutorialDone presets the data folder as a player who finished the tutorial before.</summary>
     public static GameClient Start(ServerProcess server = null, string dataFolder = null, bool tutorialDone = true)
     {
         dataFolder ??= Directory.CreateTempSubdirectory("player").FullName;
+        string prefs = Path.Combine(dataFolder, "PlayerPrefs.json");
+        if (tutorialDone && !File.Exists(prefs))
+            File.WriteAllText(prefs, "{\"TutorialComplete\":[\"int\",\"1\"],\"TutorialFirstStart\":[\"int\",\"0\"]}");
         var environment = new Dictionary<string, string>();
         environment["WWW_HOST_MAP"] = server != null ? server.HostMap : "serverlist.example=http://127.0.0.1:9";
-        var client = new GameClient(dataFolder, environment);
-        if (tutorialDone && client.Screen().Contains("Skip"))
-            client.Do("click SkipButton");
-        return client;
+        return new GameClient(dataFolder, environment);
     }
 
     /// <summary>Sends one command and returns what it printed before its [ok]; fails on [error].</summary>
@@ -159,3 +160,7 @@ public sealed class GameClient : ChildProcess
         return screen;
     }
 }
+
+/// <summary>Tests that start the game or the servers run one at a time: the machine has two cores.</summary>
+[CollectionDefinition("processes", DisableParallelization = true)]
+public class ProcessesCollection { }
