@@ -253,7 +253,7 @@ public class ChatWindow : MonoBehaviour {
 		                                                    "time", openTime, "colortype", LightTween.ColorType.graphic));
 		LightTween.MoveTo(ChatMain.gameObject, LightTween.Hash("position", closedPosition, "time", openTime, 
 		                                                            "isrect", true, "easetype", LightTween.EaseType.easeInBack,
-		                                                      "oncompletetarget", gameObject));
+		                                                      "oncomplete", "OnComplete", "oncompletetarget", gameObject));
 		LightTween.MoveTo(social, 
 		                  LightTween.Hash("position", new Vector3(0, -100, 0), "time", openTime, 
 		                                  "isrect", true, "easetype", LightTween.EaseType.easeInBack));

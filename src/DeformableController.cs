@@ -75,7 +75,7 @@ public class DeformableController : CellController
     /// </summary>
     void HandleDeformation(float step)
     {
-        if (_vertsCurrent == null)
+        if (_vertsMoveInfo == null)
             return;
 
         //remove destoried collide controllers

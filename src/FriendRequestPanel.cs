@@ -126,6 +126,7 @@ public class FriendRequestPanel : MonoBehaviour
     LightTween.Stop(this.gameObject);
     LightTween.MoveTo(this.gameObject, LightTween.Hash("position", new Vector3(0f, 0f, 0f), "time", 0.4f, "easetype", LightTween.EaseType.easeOutBack, "isrect", true));
     // Closes itself after 9 seconds if no answer is given.
+    CancelInvoke("Close");
     Invoke("Close", 9f);
   }
 

@@ -33,11 +33,13 @@ public class FriendWindowEntry : MonoBehaviour
 
     public void UpdateData(FriendEntry fe)
     {
-        // For offline friends the flag is hidden and the stored cluster, server and room keep
-        // their previous values.
+        // For offline friends the flag is hidden and the server label and room are cleared, so a
+        // reused row neither shows nor joins the room of the friend it showed before.
         if (!fe.online)
         {
             flag.gameObject.SetActive(false);
+            serverText.text = string.Empty;
+            roomId = 0;
         }
         else
         {

@@ -348,8 +348,9 @@ public class GameBoardTutorial : MonoBehaviour
 			{//Мы стреляем
 				item.AddMass(-shootNum);
 
-				// Spawned on the rim in the aim direction so it does not start inside the shooter.
-				MassController newCell = MakeMass(shootNum, itemInfo.position + shootDir * item.GetRadius(), MassSkin.Default, item.GetMaterial().color);
+				// Spawned touching the rim from outside in the aim direction so the shooter does not
+				// eat it back at once.
+				MassController newCell = MakeMass(shootNum, itemInfo.position + shootDir * (item.GetRadius() + Mathf.Sqrt(shootNum / Mathf.PI)), MassSkin.Default, item.GetMaterial().color);
 				
 				CellPhysicsData newCellInfo = physicsData[newCell.ObjectId];
 				newCellInfo.inertiaNormal = shootDir;

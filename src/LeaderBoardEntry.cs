@@ -116,7 +116,7 @@ public class LeaderBoardEntry : MonoBehaviour, IPointerClickHandler
 
     /// <summary>
     /// Cancels the pending auto-deselect and shrinks the row back. With animateButton the plus
-    /// button scales to zero; it is reactivated, not hidden, once that finishes.
+    /// button scales to zero and is hidden once that finishes.
     /// </summary>
     public void Deselect(bool animateButton)
     {
@@ -127,7 +127,7 @@ public class LeaderBoardEntry : MonoBehaviour, IPointerClickHandler
         {
             Action oac1 = () =>
             {
-                plusButton.gameObject.SetActive(true);
+                plusButton.gameObject.SetActive(false);
             };
             LightTween.ScaleTo(plusButton.gameObject, LightTween.Hash("scale", Vector3.zero, "time", .2f, "easetype", LightTween.EaseType.easeInBack, "completeaction", oac1));
         }

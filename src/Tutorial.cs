@@ -61,8 +61,8 @@ public class Tutorial : MonoBehaviour
 
         // Analytics
         tutorialAnalytics = new TutorialAnalytics();
-        // Capacity is the list's allocated size and can exceed the seven steps added.
-        tutorialAnalytics.PrepareAnalytics(scenes.Capacity);
+        // The index of the last step is the one that counts as completion.
+        tutorialAnalytics.PrepareAnalytics(scenes.Count - 1);
 
         if (SettingsManager.tutorialFirstStart)
         {

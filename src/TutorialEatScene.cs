@@ -62,6 +62,7 @@ public class TutorialEatScene : ITutorialScene {
 	void CheckEatFinish() {
 		if (eatObjectMassFlag && eatObjectTimeFlag) {
 			ObjectEater.Instance.EatObjectHandler -= OnEatObject;
+			TutorialFadePanel.instance.TutorialSkipButtonHandler -= OnTutorialSkipButton;
 			GameBoardBase.EnableJoystickEvents(false);
 			Joystick.Reset();
 			finishCallback.Invoke(true);

@@ -33,6 +33,7 @@ public class TutorialJoystickMoveScene : ITutorialScene {
 		gameBoardTutorial.EnableMoving = false;
 		Joystick.Reset();
 		gameBoardTutorial.JoystickMoveHandler -= OnJoystickMove;
+		TutorialFadePanel.instance.TutorialSkipButtonHandler -= OnTutorialSkipButton;
 		finishCallback.Invoke(true);
 	}
 

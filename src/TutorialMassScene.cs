@@ -91,6 +91,7 @@ public class TutorialMassScene : ITutorialScene {
 	void CheckEatMassFinish() {
 		if (eatMassValueFlag && eatMassTimeoutFlag) {
 			JoystickReset();
+			TutorialFadePanel.instance.TutorialSkipButtonHandler -= OnTutorialSkipButton;
 			GameBoardBase.EnableJoystickEvents(false);
 			base.gameObject.SetActive(false);
 			finishCallback.Invoke(true);

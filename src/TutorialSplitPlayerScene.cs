@@ -87,6 +87,7 @@ public class TutorialSplitPlayerScene : ITutorialScene {
 
 	System.Collections.IEnumerator WaitTimeout() {
 		yield return new WaitForSeconds(1.2f);
+		TutorialFadePanel.instance.TutorialSkipButtonHandler -= OnTutorialSkipButton;
 		Joystick.Reset();
 		base.gameObject.SetActive(false);
 		GameBoardBase.EnableJoystickEvents(true);

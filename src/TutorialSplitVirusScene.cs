@@ -218,6 +218,7 @@ public class TutorialSplitVirusScene : ITutorialScene {
     /// </summary>
     private void CheckEatMassFinish() {
         if ( eatMassValueFlag && eatMassTimeoutFlag) {
+            TutorialFadePanel.instance.TutorialSkipButtonHandler -= OnTutorialSkipButton;
             GameBoardBase.EnableJoystickEvents(false);
             Joystick.Reset();
             gameObject.SetActive(false);

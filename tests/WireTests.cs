@@ -104,6 +104,9 @@ public class WireTests
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        // The game built in this process (Engine.Game) keeps its own NetworkManager as the instance.
+        var instance = typeof(NetworkManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        object gameManager = instance.GetValue(null);
         var manager = new GameObject("net").AddComponent<NetworkManager>();
         var received = new List<int>();
         manager.AddPacketHook(typeof(AuthLoginResult), p => received.Add(((AuthLoginResult)p).playerId));
@@ -119,6 +122,7 @@ public class WireTests
         Assert.Equal(new[] { 1, 2, 3 }, received);
         manager.Disconnect();
         UnityEngine.Object.Destroy(manager.gameObject);
+        instance.SetValue(null, gameManager);
         listener.Stop();
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in helper shared by the sign-in stand-ins (Facebook, Google Play, Game Center, Twitter, VK):
-// the local user of this player, derived from the player's data folder
-// (UnityEngine.Application.persistentDataPath), so two players with two folders are two users.
+// the local user of this player, derived from the name of the player's data folder
+// (UnityEngine.Application.persistentDataPath), so two players with two folders are two users, and
+// two folders of one name (e.g. one/p1 and two/p1) are one user signed in on two devices.
 using System;
 using System.IO;
 using System.Security.Cryptography;
@@ -34,10 +35,10 @@ internal static class StandInAccount
         get { return FirstName + " " + LastName; }
     }
 
-    /// <summary>A numeric id, stable for one service and one data folder.</summary>
+    /// <summary>A numeric id, stable for one service and one data folder name.</summary>
     public static string Id(string service)
     {
-        byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(service + "|" + FullPath));
+        byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(service + "|" + LastName));
         return (BitConverter.ToUInt64(hash, 0) % 1000000000000UL).ToString();
     }
 

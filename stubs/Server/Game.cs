@@ -209,10 +209,13 @@ static class Game
             return;
         }
         Account a = GetAccount(token);
+        Room room = Room.All.Find(x => x.Id == roomId) ?? Room.All.Find(x => x.Type == roomType) ?? Room.All[0];
         if (a.Session != null)
         {
-            // The same account logging in again replaces its old connection.
-            a.Session.Room?.Leave(a.Session);
+            // The same account logging in again replaces its old connection; into the same room
+            // it takes over the round still running there.
+            if (a.Session.Room == room && a.Session.Playing) room.Resume(a.Session, s);
+            else a.Session.Room?.Leave(a.Session);
             a.Session.Tcp.Close();
         }
         a.Session = s;
@@ -222,7 +225,6 @@ static class Game
         s.Send(PlayerInfo(a));
         s.Send(Shop.ShopInfo());
         s.Send(Shop.AccountInfo(a));
-        Room room = Room.All.Find(x => x.Id == roomId) ?? Room.All.Find(x => x.Type == roomType) ?? Room.All[0];
         room.Join(s);
     }
 

@@ -101,6 +101,17 @@ class Room
         s.Room = null;
     }
 
+    // A re-login of the same account: the new connection takes over the old one's running round,
+    // so Join lists the player as playing (PlayerConnected before RoomJoinEnd).
+    public void Resume(Session old, Session s)
+    {
+        Sessions.Remove(old);
+        old.Room = null;
+        s.Playing = true;
+        s.Nick = old.Nick; s.Skin = old.Skin; s.Material = old.Material; s.Team = old.Team; s.FoodEaten = old.FoodEaten;
+        s.R = old.R; s.G = old.G; s.B = old.B;
+    }
+
     // RequestPlay: one blob at the board centre; the player appears to the whole room.
     public void Play(Session s, string nick, int skin, int material, byte r, byte g, byte b)
     {

@@ -37,8 +37,12 @@ public abstract class ChildProcess : IDisposable
     /// <summary>The next line of standard output, or null when the program ended or the time ran out.</summary>
     protected string ReadLine(TimeSpan timeout) => lines.Take(timeout);
 
+    bool disposed;
+
     public virtual void Dispose()
     {
+        if (disposed) return;
+        disposed = true;
         try { if (!process.HasExited) process.Kill(true); } catch (InvalidOperationException) { }
         process.WaitForExit(5000);
         process.Dispose();
@@ -89,8 +93,21 @@ public sealed class ServerProcess : ChildProcess
         if (line == null) throw new InvalidOperationException("server did not start: " + Log);
     }
 
+    /// <summary>Reads the server's output until a line holds the text; that line, or null when the time ran out.</summary>
+    public string WaitForLine(string text, double seconds = 10)
+    {
+        var until = DateTime.UtcNow.AddSeconds(seconds);
+        string line;
+        while ((line = ReadLine(until - DateTime.UtcNow)) != null)
+            if (line.Contains(text)) return line;
+        return null;
+    }
+
     public static ServerProcess Start(IDictionary<string, string> environment = null) =>
         new ServerProcess(FreePort(), FreePort(), environment);
+
+    /// <summary>A new server on this one's ports, once this one was stopped (the game reconnects to it).</summary>
+    public ServerProcess Restart() => new ServerProcess(HttpPort, GamePort, null);
 
     /// <summary>WWW_HOST_MAP that sends the game's server list request to this server.</summary>
     public string HostMap => $"serverlist.example=http://127.0.0.1:{HttpPort}";
@@ -146,6 +163,9 @@ public sealed class GameClient : ChildProcess
     }
 
     public string Screen() => Do("screen");
+
+    /// <summary>Whether the game ended by itself within the given seconds.</summary>
+    public bool Ended(double seconds) => process.WaitForExit(TimeSpan.FromSeconds(seconds));
 
     /// <summary>Runs frames until the screen holds the text, for at most the given seconds.</summary>
     public string WaitFor(string text, double seconds = 15)

@@ -1,0 +1,186 @@
+using System.Text.RegularExpressions;
+using Tests.Support;
+
+namespace Tests;
+
+/// <summary>J14 friends window and J15 clans: two players on the stand-in server, driven by typed commands.</summary>
+[Collection("processes")]
+public class FriendsClansTests
+{
+    static (GameClient, GameClient) Players(ServerProcess server)
+    {
+        var p1 = GameClient.Start(server);
+        var p2 = GameClient.Start(server);
+        p1.WaitFor("Welcome to room");
+        p2.WaitFor("Welcome to room");
+        return (p1, p2);
+    }
+
+    static void Run(GameClient game, params string[] commands)
+    {
+        foreach (string c in commands) game.Do(c);
+    }
+
+    static string Room(string screen) => Regex.Match(screen, @"InfoMessage: (Welcome to room .*)").Groups[1].Value;
+
+    // p1 writes in the chat, p2 asks for friendship from the nick popup, p1 accepts.
+    static void MakeFriends(GameClient p1, GameClient p2)
+    {
+        Run(p1, "click ChatOpenButton", "wait 0.5", "type ChatInput hello friend", "click ChatSendButton");
+        p2.Do("click ChatOpenButton");
+        p2.WaitFor("Message: hello friend");
+        Run(p2, "click NickButton", "click ChatAddFriendButton", "click SendFriendRequestButton", "click ChatCloseButton");
+        p1.WaitFor("FriendRequestPanel/AcceptButton");
+        Run(p1, "click AcceptButton", "click ChatCloseButton");
+    }
+
+    // p2 picks the first team room in the server list and reconnects into it.
+    static string MoveToTeamRoom(GameClient game)
+    {
+        Run(game, "click TeamTab", "click ServerLine(Clone)", "click PlayButton");
+        return Room(game.WaitFor(" Team "));
+    }
+
+    [Fact]
+    public void FriendsWindowListsEditsFollowsAndDeletesAFriend()
+    {
+        using var server = ServerProcess.Start();
+        var (p1, p2) = Players(server);
+        using (p1) using (p2)
+        {
+            MakeFriends(p1, p2);
+            string room = MoveToTeamRoom(p2);
+            p1.Do("click FriendsButton");
+            string screen = p1.WaitFor("FriendLine(Clone)/Nick: Player");
+            Assert.Contains("FriendLine(Clone)/ServerButton/Server: 1:", screen);
+            p1.Do("click OnlineFriendsTab");
+            Assert.Contains("FriendLine(Clone)/Nick: Player", p1.Screen());
+            Run(p1, "click Tag", "type TagInput Buddy", "click AllFriendsTab", "click ServerButton");
+            Assert.Equal(room, Room(p1.WaitFor(room)));
+            p1.Do("click FriendsButton");
+            p1.WaitFor("FriendLine(Clone)/Tag: Buddy");
+            Run(p1, "click DeleteFriendButton", "wait 0.3");
+            Assert.Contains("FriendLine(Clone)", p1.Screen());
+            Run(p1, "click DeleteFriendButton", "wait 0.5");
+            Assert.DoesNotContain("FriendLine(Clone)", p1.Screen());
+            p2.Do("click FriendsButton");
+            p2.WaitFor("FriendsWindow/FriendsTitle");
+            Assert.DoesNotContain("FriendLine(Clone)", p2.Screen());
+            Assert.DoesNotContain("[Exception]", p1.Log + p2.Log);
+        }
+    }
+
+    [Fact]
+    public void OfflineFriendShowsNoServerAndItsRowJoinsNoRoom()
+    {
+        using var server = ServerProcess.Start();
+        var (p1, p2) = Players(server);
+        using (p1)
+        {
+            using (p2)
+            {
+                MakeFriends(p1, p2);
+                MoveToTeamRoom(p2);
+                p1.Do("click FriendsButton");
+                p1.WaitFor("ServerButton/Server: 1:");
+                p1.Do("click FriendsCloseButton");
+                p2.Do("quit");
+            }
+            string room = Room(p1.Screen());
+            p1.Do("click FriendsButton");
+            string screen = p1.WaitFor("FriendLine(Clone)/Nick: Player");
+            Assert.DoesNotContain("ServerButton/Server", screen);
+            Run(p1, "click OnlineFriendsTab");
+            Assert.DoesNotContain("FriendLine(Clone)", p1.Screen());
+            Run(p1, "click AllFriendsTab", "click ServerButton", "wait 1.5");
+            screen = p1.Screen();
+            Assert.Contains("FriendsWindow/FriendsTitle", screen);
+            Assert.DoesNotContain(" Team ", screen);
+            Assert.DoesNotContain("[Exception]", p1.Log);
+        }
+    }
+
+    static void CreateClan(GameClient game, string name, string tag)
+    {
+        foreach (string c in new[] { "click ClanButton", "click ShowCreateFormButton", "type ClanNameInput " + name, "type ClanTagInput " + tag,
+            "type ClanDescInput We eat.", "click CreateClanButton" })
+            game.Do(c);
+    }
+
+    // With p1's clan window open on its new clan, p2 writes in the chat, p1 invites p2 from the nick popup
+    // and p2 accepts.
+    static void JoinClan(GameClient p1, GameClient p2)
+    {
+        Run(p2, "click ChatOpenButton", "wait 0.5", "type ChatInput let me in", "click ChatSendButton");
+        Run(p1, "click ClanCloseButton", "click ChatOpenButton");
+        p1.WaitFor("Message: let me in");
+        Run(p1, "click NickButton", "click ChatInviteButton");
+        p2.WaitFor("FriendRequestPanel/AcceptButton");
+        Run(p2, "click AcceptButton", "click ChatCloseButton", "click ClanButton");
+        p2.WaitFor("MyClanPage/ClanMembers: 2/20");
+        Run(p1, "click ChatCloseButton", "click ClanButton");
+        p1.WaitFor("MyClanPage/ClanMembers: 2/20");
+    }
+
+    [Fact]
+    public void ClanIsCreatedShownEditedJoinedLeftAndItsDissolveCancelled()
+    {
+        using var server = ServerProcess.Start();
+        var (p1, p2) = Players(server);
+        using (p1) using (p2)
+        {
+            p1.Do("click ClanButton");
+            p1.WaitFor("CreateClanPage/NoClanText");
+            p1.Do("click ClanCloseButton");
+            CreateClan(p1, "The Cells", "CEL");
+            p1.WaitFor("MyClanPage/ClanMembers: 1/20");
+            JoinClan(p1, p2);
+            string screen = p1.Screen();
+            Assert.Contains("MyClanPage/ClanTag: CEL", screen);
+            Assert.Contains("MyClanPage/ClanName: The Cells", screen);
+            Assert.Contains("MyClanPage/ClanRating: 1K", screen);
+            Assert.Equal(2, Regex.Matches(screen, @"ClanMember\(Clone\)/Nick: Player").Count);
+            Run(p1, "click ClanDescription", "type ClanDescriptionInput We eat a lot.");
+            p2.WaitFor("MyClanPage/ClanDescription: We eat a lot.");
+            Assert.DoesNotContain("DissolveClanButton", p2.Screen());
+            Run(p2, "click LeaveClanButton", "click LeaveOkButton");
+            p2.WaitFor("CreateClanPage/NoClanText");
+            p1.WaitFor("MyClanPage/ClanMembers: 1/20");
+            Run(p1, "click DissolveClanButton", "click DissolveOkButton");
+            p1.WaitFor("DissolveText: Clan dissolves in");
+            Assert.DoesNotContain("MyClanPage/DissolveClanButton", p1.Screen());
+            p1.Do("click CancelDissolveButton");
+            p1.WaitFor("MyClanPage/DissolveClanButton");
+            Assert.DoesNotContain("DissolveText", p1.Screen());
+            Assert.DoesNotContain("[Exception]", p1.Log + p2.Log);
+        }
+    }
+
+    [Fact]
+    public void TakenOrBadTagAndBadNameCreateNoClanAndAKickNeedsTwoTapsAndDismissesTheMember()
+    {
+        using var server = ServerProcess.Start();
+        var (p1, p2) = Players(server);
+        using (p1) using (p2)
+        {
+            CreateClan(p1, "The Cells", "KIK");
+            p1.WaitFor("MyClanPage/ClanTag: KIK");
+            foreach (var (name, tag) in new[] { ("Ours", "kik"), ("Ours", "a!"), ("A name far over the limit of letters", "FREE") })
+            {
+                CreateClan(p2, name, tag);
+                p2.Do("wait 0.7");
+                string screen = p2.Screen();
+                Assert.Contains("CreateFormPage/ClanTagInput/Text: " + tag, screen);
+                Assert.DoesNotContain("MyClanPage", screen);
+                Run(p2, "click ClanCloseButton", "wait 0.3");
+            }
+            JoinClan(p1, p2);
+            Run(p1, "click KickButton", "wait 0.3");
+            Assert.Contains("MyClanPage/ClanMembers: 2/20", p2.Screen());
+            p1.Do("click KickButton");
+            p2.WaitFor("CreateClanPage/NoClanText");
+            p1.WaitFor("MyClanPage/ClanMembers: 1/20");
+            Assert.DoesNotContain("[Exception]", p1.Log + p2.Log);
+        }
+    }
+}
