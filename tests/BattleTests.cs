@@ -15,8 +15,7 @@ public class BattleTests
     /// <summary>A player in the room's start panel, optionally with the mass boost bought (start mass 70).</summary>
     static GameClient Join(ServerProcess server, bool boost = false, string data = null)
     {
-        var game = GameClient.Start(server, data);
-        game.WaitFor("Players online:");
+        var game = GameClient.Joined(server, data);
         if (boost)
         {
             game.Do("click ShopButton");

@@ -10,11 +10,8 @@ public class ChatTests
     /// <summary>Starts two players one after the other, so the first is "Player 1" and the second "Player 2".</summary>
     static (GameClient, GameClient) TwoPlayers(ServerProcess server)
     {
-        GameClient a = GameClient.Start(server);
-        a.WaitFor("Players online");
-        GameClient b = GameClient.Start(server);
-        b.WaitFor("Players online");
-        return (a, b);
+        GameClient a = GameClient.Joined(server);
+        return (a, GameClient.Joined(server));
     }
 
     static void OpenChat(GameClient client)

@@ -9,11 +9,8 @@ public class FriendsClansTests
 {
     static (GameClient, GameClient) Players(ServerProcess server)
     {
-        var p1 = GameClient.Start(server);
-        var p2 = GameClient.Start(server);
-        p1.WaitFor("Welcome to room");
-        p2.WaitFor("Welcome to room");
-        return (p1, p2);
+        var p1 = GameClient.Joined(server);
+        return (p1, GameClient.Joined(server));
     }
 
     static void Run(GameClient game, params string[] commands)

@@ -10,8 +10,8 @@ public class LeaderboardTests
     public void RowsRankByMassAndARowClickSendsAFriendRequest()
     {
         using var server = ServerProcess.Start();
-        using var alice = MenuTests.Connected(server);
-        using var bob = MenuTests.Connected(server);
+        using var alice = GameClient.Joined(server);
+        using var bob = GameClient.Joined(server);
         bob.Do("click ShopButton");
         bob.Do("click BoostsTab");
         bob.Do("click BuyMassBoostButton");

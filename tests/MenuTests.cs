@@ -8,13 +8,6 @@ namespace Tests;
 [Collection("processes")]
 public class MenuTests
 {
-    internal static GameClient Connected(ServerProcess server, string dataFolder = null)
-    {
-        var game = GameClient.Start(server, dataFolder);
-        game.WaitFor("Players online");
-        return game;
-    }
-
     // The background follows the battle camera at 1/25 of its position.
     static float CameraX(string screen) =>
         float.Parse(Regex.Match(screen, @"world Managers/Background \((-?[\d.]+),").Groups[1].Value, CultureInfo.InvariantCulture) * 25;
@@ -23,8 +16,8 @@ public class MenuTests
     public void SpectatorCameraFollowsThePlayingCellAndBackReturnsToTheStartPanel()
     {
         using var server = ServerProcess.Start();
-        using var player = Connected(server);
-        using var spectator = Connected(server);
+        using var player = GameClient.Joined(server);
+        using var spectator = GameClient.Joined(server);
         player.Do("click PlayButton");
         player.WaitFor("Canvas/SplitButton");
         player.Do("drag JoystickArea 300 0");
@@ -47,7 +40,7 @@ public class MenuTests
     public void EscapeInGameTogglesTheMenuAndGoToMenuEndsTheRound()
     {
         using var server = ServerProcess.Start();
-        using var game = Connected(server);
+        using var game = GameClient.Joined(server);
         game.Do("click PlayButton");
         game.WaitFor("Canvas/SplitButton");
         game.Do("key Escape");
@@ -70,7 +63,7 @@ public class MenuTests
     public void EscapeOnTheStartPanelClosesAnOpenChatFirstThenQuits()
     {
         using var server = ServerProcess.Start();
-        using var game = Connected(server);
+        using var game = GameClient.Joined(server);
         game.Do("click ChatOpenButton");
         game.WaitFor("ChatMain/ChatCloseButton");
         game.Do("key Escape");
@@ -91,7 +84,7 @@ public class MessagesTests
     public void LoggingInAgainIntoARunningRoundResumesItAndAsksForARating()
     {
         using var server = ServerProcess.Start();
-        using var first = MenuTests.Connected(server);
+        using var first = GameClient.Joined(server);
         first.WaitFor("InfoMessage: Welcome to room en FFA 1");
         first.Do("click PlayButton");
         first.WaitFor("Canvas/SplitButton");

@@ -10,7 +10,7 @@ public class ServersListTests
     public void PickingTheTeamRoomReconnectsThereAndTheRowsRefresh()
     {
         using var server = ServerProcess.Start();
-        using var game = MenuTests.Connected(server);
+        using var game = GameClient.Joined(server);
         game.Do("click TeamTab");
         string screen = game.Screen();
         Assert.Equal(3, screen.Split("ServerLines/ServerLine(Clone)/Info: Server 1, room 1: 0 online").Length - 1);

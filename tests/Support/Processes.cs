@@ -146,6 +146,14 @@ public sealed class GameClient : ChildProcess
         return new GameClient(dataFolder, environment);
     }
 
+    /// <summary>A player whose start panel has joined the server's room.</summary>
+    public static GameClient Joined(ServerProcess server, string dataFolder = null)
+    {
+        var client = Start(server, dataFolder);
+        client.WaitFor("Players online");
+        return client;
+    }
+
     /// <summary>Sends one command and returns what it printed before its [ok]; fails on [error].</summary>
     public string Do(string command)
     {
