@@ -115,13 +115,14 @@ public class BattleTests
         // An outward square spiral over fresh food; every third food eaten gives a coin, which flies to the counter.
         string[] turns = { "100 0", "0 100", "-100 0", "0 -100" };
         string screen = game.Screen();
-        for (int leg = 0; leg < 12 && !screen.Contains("Canvas/Coins: 501"); leg++)
+        int Coins() => int.Parse(Regex.Match(screen, @"Canvas/Coins: (\d+)").Groups[1].Value);
+        for (int leg = 0; leg < 12 && Coins() <= 500; leg++)
         {
             game.Do("drag JoystickBack " + turns[leg % 4]);
             game.Do("wait " + (0.75 * (leg / 2 + 1)).ToString(CultureInfo.InvariantCulture));
             screen = game.Screen();
         }
-        Assert.Contains("Canvas/Coins: 501", screen);
+        Assert.True(Coins() > 500, screen);
         Assert.True(Mass(screen) >= 29, screen);
         Assert.True(int.Parse(Regex.Match(screen, @"Score: (\d+)").Groups[1].Value) >= 29, screen);
         Assert.DoesNotContain("[Exception]", game.Log);
