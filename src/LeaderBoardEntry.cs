@@ -24,6 +24,8 @@ public class LeaderBoardEntry : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void Reset(RectTransform plusButton)
     {
+        playerId = -1;
+        nick = string.Empty;
         text.color = Config.NORMAL_NICK_COLOR;
         text.text = string.Format(template, place, string.Empty);
         levelImage.gameObject.SetActive(false);

@@ -180,4 +180,32 @@ public class FriendsClansTests
             Assert.DoesNotContain("[Exception]", p1.Log + p2.Log);
         }
     }
+
+    [Fact]
+    public void ARestartedPlayerKnowsItsFriendsAndItsClanBeforeOpeningTheirWindows()
+    {
+        using var server = ServerProcess.Start();
+        var (p1, p2) = Players(server);
+        string folder;
+        using (p1)
+        {
+            MakeFriends(p1, p2);
+            CreateClan(p1, "The Cells", "RST");
+            p1.WaitFor("MyClanPage/ClanTag: RST");
+            folder = p1.DataFolder;
+            p1.Do("quit");
+        }
+        using (p2)
+        using (var again = GameClient.Joined(server, folder))
+        {
+            Run(p2, "click ChatOpenButton", "wait 0.5", "type ChatInput hi again", "click ChatSendButton");
+            again.Do("click ChatOpenButton");
+            again.WaitFor("Message: hi again");
+            Run(again, "click NickButton", "wait 0.4");
+            Assert.Contains("ChatPopup/ChatInviteButton", again.Screen());
+            Run(again, "click ChatAddFriendButton", "wait 0.5");
+            Assert.DoesNotContain("RequestFriendPopup", again.Screen());
+            Assert.DoesNotContain("[Exception]", again.Log + p2.Log);
+        }
+    }
 }

@@ -43,4 +43,29 @@ public class LeaderboardTests
         Assert.Contains("FriendRequestPanel/AcceptButton", screen);
         Assert.DoesNotContain("[Exception]", alice.Log + bob.Log);
     }
+
+    [Fact]
+    public void ARowEmptiedByAReconnectNoLongerActsAsItsOldPlayer()
+    {
+        using var server = ServerProcess.Start();
+        using var alice = GameClient.Joined(server);
+        using (var bob = GameClient.Joined(server))
+        {
+            bob.Do("type NickInput Bob");
+            bob.Do("click PlayButton");
+            alice.WaitFor("Place1: 1. Bob");
+            foreach (string c in new[] { "click TeamTab", "click ServerLine(Clone)", "click PlayButton" })
+                alice.Do(c);
+            alice.WaitFor("Welcome to room en Team 1");
+            bob.Do("quit");
+        }
+        foreach (string c in new[] { "click FFATab", "click ServerLine(Clone)", "click PlayButton" })
+            alice.Do(c);
+        alice.WaitFor("Welcome to room en FFA 1");
+        alice.WaitFor("Place1: 1. \n");
+        alice.Do("click Place1");
+        alice.Do("wait 0.5");
+        Assert.DoesNotContain("LeaderboardAddFriendButton", alice.Screen());
+        Assert.DoesNotContain("[Exception]", alice.Log);
+    }
 }

@@ -225,6 +225,8 @@ static class Game
         s.Send(PlayerInfo(a));
         s.Send(Shop.ShopInfo());
         s.Send(Shop.AccountInfo(a));
+        s.Send(Social.FriendList(a));
+        if (a.ClanId != 0) s.Send(Social.ClanInfo(a.ClanId));
         room.Join(s);
     }
 
