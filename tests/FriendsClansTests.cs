@@ -13,28 +13,23 @@ public class FriendsClansTests
         return (p1, GameClient.Joined(server));
     }
 
-    static void Run(GameClient game, params string[] commands)
-    {
-        foreach (string c in commands) game.Do(c);
-    }
-
     static string Room(string screen) => Regex.Match(screen, @"InfoMessage: (Welcome to room .*)").Groups[1].Value;
 
     // p1 writes in the chat, p2 asks for friendship from the nick popup, p1 accepts.
     static void MakeFriends(GameClient p1, GameClient p2)
     {
-        Run(p1, "click ChatOpenButton", "wait 0.5", "type ChatInput hello friend", "click ChatSendButton");
+        p1.Run("click ChatOpenButton", "wait 0.5", "type ChatInput hello friend", "click ChatSendButton");
         p2.Do("click ChatOpenButton");
         p2.WaitFor("Message: hello friend");
-        Run(p2, "click NickButton", "click ChatAddFriendButton", "click SendFriendRequestButton", "click ChatCloseButton");
+        p2.Run("click NickButton", "click ChatAddFriendButton", "click SendFriendRequestButton", "click ChatCloseButton");
         p1.WaitFor("FriendRequestPanel/AcceptButton");
-        Run(p1, "click AcceptButton", "click ChatCloseButton");
+        p1.Run("click AcceptButton", "click ChatCloseButton");
     }
 
     // p2 picks the first team room in the server list and reconnects into it.
     static string MoveToTeamRoom(GameClient game)
     {
-        Run(game, "click TeamTab", "click ServerLine(Clone)", "click PlayButton");
+        game.Run("click TeamTab", "click ServerLine(Clone)", "click PlayButton");
         return Room(game.WaitFor(" Team "));
     }
 
@@ -52,13 +47,13 @@ public class FriendsClansTests
             Assert.Contains("FriendLine(Clone)/ServerButton/Server: 1:", screen);
             p1.Do("click OnlineFriendsTab");
             Assert.Contains("FriendLine(Clone)/Nick: Player", p1.Screen());
-            Run(p1, "click Tag", "type TagInput Buddy", "click AllFriendsTab", "click ServerButton");
+            p1.Run("click Tag", "type TagInput Buddy", "click AllFriendsTab", "click ServerButton");
             Assert.Equal(room, Room(p1.WaitFor(room)));
             p1.Do("click FriendsButton");
             p1.WaitFor("FriendLine(Clone)/Tag: Buddy");
-            Run(p1, "click DeleteFriendButton", "wait 0.3");
+            p1.Run("click DeleteFriendButton", "wait 0.3");
             Assert.Contains("FriendLine(Clone)", p1.Screen());
-            Run(p1, "click DeleteFriendButton", "wait 0.5");
+            p1.Run("click DeleteFriendButton", "wait 0.5");
             Assert.DoesNotContain("FriendLine(Clone)", p1.Screen());
             p2.Do("click FriendsButton");
             p2.WaitFor("FriendsWindow/FriendsTitle");
@@ -87,9 +82,9 @@ public class FriendsClansTests
             p1.Do("click FriendsButton");
             string screen = p1.WaitFor("FriendLine(Clone)/Nick: Player");
             Assert.DoesNotContain("ServerButton/Server", screen);
-            Run(p1, "click OnlineFriendsTab");
+            p1.Run("click OnlineFriendsTab");
             Assert.DoesNotContain("FriendLine(Clone)", p1.Screen());
-            Run(p1, "click AllFriendsTab", "click ServerButton", "wait 1.5");
+            p1.Run("click AllFriendsTab", "click ServerButton", "wait 1.5");
             screen = p1.Screen();
             Assert.Contains("FriendsWindow/FriendsTitle", screen);
             Assert.DoesNotContain(" Team ", screen);
@@ -99,23 +94,22 @@ public class FriendsClansTests
 
     static void CreateClan(GameClient game, string name, string tag)
     {
-        foreach (string c in new[] { "click ClanButton", "click ShowCreateFormButton", "type ClanNameInput " + name, "type ClanTagInput " + tag,
-            "type ClanDescInput We eat.", "click CreateClanButton" })
-            game.Do(c);
+        game.Run("click ClanButton", "click ShowCreateFormButton", "type ClanNameInput " + name, "type ClanTagInput " + tag,
+            "type ClanDescInput We eat.", "click CreateClanButton");
     }
 
     // With p1's clan window open on its new clan, p2 writes in the chat, p1 invites p2 from the nick popup
     // and p2 accepts.
     static void JoinClan(GameClient p1, GameClient p2)
     {
-        Run(p2, "click ChatOpenButton", "wait 0.5", "type ChatInput let me in", "click ChatSendButton");
-        Run(p1, "click ClanCloseButton", "click ChatOpenButton");
+        p2.Run("click ChatOpenButton", "wait 0.5", "type ChatInput let me in", "click ChatSendButton");
+        p1.Run("click ClanCloseButton", "click ChatOpenButton");
         p1.WaitFor("Message: let me in");
-        Run(p1, "click NickButton", "click ChatInviteButton");
+        p1.Run("click NickButton", "click ChatInviteButton");
         p2.WaitFor("FriendRequestPanel/AcceptButton");
-        Run(p2, "click AcceptButton", "click ChatCloseButton", "click ClanButton");
+        p2.Run("click AcceptButton", "click ChatCloseButton", "click ClanButton");
         p2.WaitFor("MyClanPage/ClanMembers: 2/20");
-        Run(p1, "click ChatCloseButton", "click ClanButton");
+        p1.Run("click ChatCloseButton", "click ClanButton");
         p1.WaitFor("MyClanPage/ClanMembers: 2/20");
     }
 
@@ -137,13 +131,13 @@ public class FriendsClansTests
             Assert.Contains("MyClanPage/ClanName: The Cells", screen);
             Assert.Contains("MyClanPage/ClanRating: 1K", screen);
             Assert.Equal(2, Regex.Matches(screen, @"ClanMember\(Clone\)/Nick: Player").Count);
-            Run(p1, "click ClanDescription", "type ClanDescriptionInput We eat a lot.");
+            p1.Run("click ClanDescription", "type ClanDescriptionInput We eat a lot.");
             p2.WaitFor("MyClanPage/ClanDescription: We eat a lot.");
             Assert.DoesNotContain("DissolveClanButton", p2.Screen());
-            Run(p2, "click LeaveClanButton", "click LeaveOkButton");
+            p2.Run("click LeaveClanButton", "click LeaveOkButton");
             p2.WaitFor("CreateClanPage/NoClanText");
             p1.WaitFor("MyClanPage/ClanMembers: 1/20");
-            Run(p1, "click DissolveClanButton", "click DissolveOkButton");
+            p1.Run("click DissolveClanButton", "click DissolveOkButton");
             p1.WaitFor("DissolveText: Clan dissolves in");
             Assert.DoesNotContain("MyClanPage/DissolveClanButton", p1.Screen());
             p1.Do("click CancelDissolveButton");
@@ -169,10 +163,10 @@ public class FriendsClansTests
                 string screen = p2.Screen();
                 Assert.Contains("CreateFormPage/ClanTagInput/Text: " + tag, screen);
                 Assert.DoesNotContain("MyClanPage", screen);
-                Run(p2, "click ClanCloseButton", "wait 0.3");
+                p2.Run("click ClanCloseButton", "wait 0.3");
             }
             JoinClan(p1, p2);
-            Run(p1, "click KickButton", "wait 0.3");
+            p1.Run("click KickButton", "wait 0.3");
             Assert.Contains("MyClanPage/ClanMembers: 2/20", p2.Screen());
             p1.Do("click KickButton");
             p2.WaitFor("CreateClanPage/NoClanText");
@@ -198,12 +192,12 @@ public class FriendsClansTests
         using (p2)
         using (var again = GameClient.Joined(server, folder))
         {
-            Run(p2, "click ChatOpenButton", "wait 0.5", "type ChatInput hi again", "click ChatSendButton");
+            p2.Run("click ChatOpenButton", "wait 0.5", "type ChatInput hi again", "click ChatSendButton");
             again.Do("click ChatOpenButton");
             again.WaitFor("Message: hi again");
-            Run(again, "click NickButton", "wait 0.4");
+            again.Run("click NickButton", "wait 0.4");
             Assert.Contains("ChatPopup/ChatInviteButton", again.Screen());
-            Run(again, "click ChatAddFriendButton", "wait 0.5");
+            again.Run("click ChatAddFriendButton", "wait 0.5");
             Assert.DoesNotContain("RequestFriendPopup", again.Screen());
             Assert.DoesNotContain("[Exception]", again.Log + p2.Log);
         }

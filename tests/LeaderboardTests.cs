@@ -54,13 +54,11 @@ public class LeaderboardTests
             bob.Do("type NickInput Bob");
             bob.Do("click PlayButton");
             alice.WaitFor("Place1: 1. Bob");
-            foreach (string c in new[] { "click TeamTab", "click ServerLine(Clone)", "click PlayButton" })
-                alice.Do(c);
+            alice.Run("click TeamTab", "click ServerLine(Clone)", "click PlayButton");
             alice.WaitFor("Welcome to room en Team 1");
             bob.Do("quit");
         }
-        foreach (string c in new[] { "click FFATab", "click ServerLine(Clone)", "click PlayButton" })
-            alice.Do(c);
+        alice.Run("click FFATab", "click ServerLine(Clone)", "click PlayButton");
         alice.WaitFor("Welcome to room en FFA 1");
         alice.WaitFor("Place1: 1. \n");
         alice.Do("click Place1");

@@ -170,6 +170,12 @@ public sealed class GameClient : ChildProcess
         throw new TimeoutException(command + ": no answer\n" + Log);
     }
 
+    /// <summary>Sends the commands one after another.</summary>
+    public void Run(params string[] commands)
+    {
+        foreach (string c in commands) Do(c);
+    }
+
     public string Screen() => Do("screen");
 
     /// <summary>Whether the game ended by itself within the given seconds.</summary>
