@@ -113,10 +113,14 @@ public static class AZPackets {
       // empty array.
       int len = readUInt16(buf);
       var tmp = new byte[len];
-      // Any Read call that returns fewer than len bytes is treated as end of stream.
-      int res = buf.Read(tmp, 0, len);
-      if (res < len) {
-        throw new EndOfStreamException();
+      // A stream may hand the bytes over in several reads; only a read of nothing is end of stream.
+      int res = 0;
+      while (res < len) {
+        int read = buf.Read(tmp, res, len - res);
+        if (read <= 0) {
+          throw new EndOfStreamException();
+        }
+        res += read;
       }
       return tmp;
     }

@@ -15,14 +15,21 @@ public abstract class BaseSettingsAccountUI : MonoBehaviour {
 	protected abstract void OnLinkButtonClick();
 	protected abstract void OnUnlinkButtonClick();
 	protected abstract IAccountController GetAccountController();
+	private NetworkManager.PacketHookHandler accountInfoHook;
 
     void Awake() {
         // Each GameAccountInfo packet refreshes the controller from the server's data before the
         // row is redrawn.
-        NetworkManager.Instance.AddPacketHook(typeof(GameAccountInfo), (Packet packet) => {
+        accountInfoHook = (Packet packet) => {
             GetAccountController().LoadLastSession((GameAccountInfo)packet);
             UpdateUIState();
-        });
+        };
+        NetworkManager.Instance.AddPacketHook(typeof(GameAccountInfo), accountInfoHook);
+    }
+
+    void OnDestroy() {
+        // The hook goes with the row, so later packets do not reach a destroyed one.
+        NetworkManager.Instance.RemovePacketHook(typeof(GameAccountInfo), accountInfoHook);
     }
 
 	void Start() {

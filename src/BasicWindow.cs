@@ -52,9 +52,10 @@ public class BasicWindow : MonoBehaviour {
         if( !isHidden) { 
             isHidden = true;
 
-            // An immediate hide skips OnHideComplete, so IsShowComplete is left unchanged.
+            // An immediate hide skips OnHideComplete, so IsShowComplete is cleared here.
             if ( now) {
                 gameObject.SetActive(false);
+                showCompleteFlag = false;
             }
             else {
                 LightTween.Stop(gameObject);

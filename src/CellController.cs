@@ -152,7 +152,8 @@ public class CellController : MonoBehaviour
 
         // On init the radius is set straight to its target, with no grow-in animation;
         // VirusController overrides this.
-        _radius = _radiusCurrent = Mathf.Sqrt(Mass / Mathf.PI);
+        _radiusSqr = Mass / Mathf.PI;
+        _radius = _radiusCurrent = Mathf.Sqrt(_radiusSqr);
         if (SettingsManager.lowPhysics)
             _collider = null;
         else

@@ -287,7 +287,8 @@ public class ChatWindow : MonoBehaviour {
 		// socket.
 		StopCoroutine("Connect");
 		ClearChat();
-		if (ws != null && ws.IsConnected()) {
+		// A socket still connecting is closed too, so it is not left open beside the new one.
+		if (ws != null) {
 			ws.Close();
 			ws = null;
 			StopAllCoroutines();
@@ -296,7 +297,8 @@ public class ChatWindow : MonoBehaviour {
 		chatActive = false;
 		Disconnected.SetActive(false);
 		Connecting.SetActive(true);
-		StartCoroutine(Connect(room.ToString ()));
+		// Started by name, so the StopCoroutine("Connect") above reaches it.
+		StartCoroutine("Connect", room.ToString ());
 	}
 
 	private void OnComplete() {
@@ -347,7 +349,8 @@ public class ChatWindow : MonoBehaviour {
 			Debug.LogWarning("Already connected");
 			yield break;
 		}
-		ws = new WebSocket(new Uri(wsUri));
+		// The secure address is used whenever the server list gives one.
+		ws = new WebSocket(new Uri(string.IsNullOrEmpty(wssUri) ? wsUri : wssUri));
 		yield return StartCoroutine(ws.Connect());
 		// Set before the connected check so a failed connect still goes through the reset below.
 		chatActive = true;

@@ -60,7 +60,8 @@ public class ClanWindowEntry : MonoBehaviour
         {
             NetworkManager.Instance.SendPacket(new RequestRemoveClanMember(playerId));
             // The entry goes back to the spawner pool rather than being destroyed, so it may be
-            // reused with new data.
+            // reused with new data; the shake is stopped and the button straightened first.
+            Stop();
             Spawner.Return(Spawner.Type.ClanEntry, gameObject);
             deleting = null;
         }

@@ -10,6 +10,8 @@ public class CoinsText : MonoBehaviour
     void Start()
     {
         text = GetComponent<Text>();
+        // Written once here, so a balance of 0, which Update never sees change, is shown too.
+        text.text = lastCoins.ToString();
     }
 
     /// <summary>

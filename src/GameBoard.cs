@@ -188,10 +188,12 @@ public class GameBoard : MonoBehaviour
 			if (string.IsNullOrEmpty(www.error))
 			{
 				contents = www.text;
+				www.Dispose();
 				break;
 			}
 
 			Debug.LogError("Error getting Server List: " + www.error);
+			www.Dispose();
 
 			// Counts down five seconds before each retry. The fourth failure gives up without
 			// invoking the callback.
@@ -215,12 +217,12 @@ public class GameBoard : MonoBehaviour
 			gsp.SetTitle("Connecting...");
 		}
 
-		// A parse failure reports ERROR, but execution still continues into the block below with
-		// config null.
+		// A parse failure reports ERROR once and stops.
 		try	{
 			config = JSON.Parse(contents);
 		} catch {
 			cb(ServerListState.ERROR, "Error parsing config");
+			yield break;
 		}
 
 		try {
@@ -543,11 +545,12 @@ public class GameBoard : MonoBehaviour
 		if (spec)
 		{
 			_playerType = PlayerType.Spectrator;
-			StartCoroutine(SpectrateForTheTopPlayer());
+			// Started by name, so the StopCoroutine below stops this loop.
+			StartCoroutine("SpectrateForTheTopPlayer");
 		}
 		else
 		{
-			StopCoroutine(SpectrateForTheTopPlayer());
+			StopCoroutine("SpectrateForTheTopPlayer");
 			_playerType = PlayerType.Idle;
 			_me.Clear();
 		}
@@ -1082,6 +1085,18 @@ public class GameBoard : MonoBehaviour
 					var v = l as CellController;
 					_massCells.Remove(v.ObjectId);
 					v.HideAndDestroy();
+				}
+			}
+			else
+			{
+				// Food still queued for FixedUpdate is dropped from the queue, so it is never made.
+				for (var queued = _foodToSpawn.First; queued != null; queued = queued.Next)
+				{
+					if (queued.Value.id == i)
+					{
+						_foodToSpawn.Remove(queued);
+						break;
+					}
 				}
 			}
 		}

@@ -519,7 +519,11 @@ public class NetworkManager : MonoBehaviour
         onDisconnectEnabled = true;
 
         InputBuffer.clear();
-        in_packets.Clear();
+        // Locked as in addInPacket and ProcessPackets, since this runs on callback threads too.
+        lock (in_packets)
+        {
+            in_packets.Clear();
+        }
     }
 
     bool checkReceiveTimeout = false;
@@ -588,12 +592,14 @@ public class NetworkManager : MonoBehaviour
 
         InputBuffer.get(MessageBuffer, length);
 
-        return ProcessPacketBuffer(MessageBuffer);
+        // The frame is consumed even when it does not decode, so the frames after it still go out.
+        ProcessPacketBuffer(MessageBuffer);
+        return true;
     }
 
     /// <summary>
     /// The buffer starts with the 2-byte packet id. An unknown id or a read error is logged and
-    /// returns false, which ends the caller's parse loop.
+    /// returns false; the frame is dropped.
     /// </summary>
     bool ProcessPacketBuffer(byte[] buffer)
     {

@@ -230,6 +230,13 @@ public static class ServersHolder
         // GetServerToConnect repeats SelectCluster, which gives the same cluster as long as the
         // static state has not changed in between.
         var server = GetServerToConnect();
+        // A cluster left with no servers (all skipped for their protocol) is handled as no cluster.
+        if (server == null)
+        {
+            Debug.LogError("No server found!!");
+            GameStartPanel.OnDisconnected();
+            return;
+        }
 
         connectedCluster = bestCluster.cluster;
         connectedServer = server.id;

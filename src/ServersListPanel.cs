@@ -104,8 +104,8 @@ public class ServersListPanel : TabManager
 		lastRealTimeChecked = Time.realtimeSinceStartup;
 
 		RefreshServerLines();
-		//Refreshing timer
-		StartCoroutine(RefreshServerList());
+		//Refreshing timer, started by name so OnEnable can stop it
+		StartCoroutine("RefreshServerList");
 	}
 
 	public void OnConnectedToRoom()
@@ -125,9 +125,9 @@ public class ServersListPanel : TabManager
 		if (lastRealTimeChecked != 0)
 		{
 			//Resetting
-			StopCoroutine(RefreshServerList());
+			StopCoroutine("RefreshServerList");
 			//But fresh
-			StartCoroutine(RefreshServerList());
+			StartCoroutine("RefreshServerList");
 		}
 
 		DeselectAllTabs();

@@ -6,8 +6,7 @@ using events;
 public class SettingsPopup : BasicWindow
 {
 	/// <summary>
-	/// Static and filled with Add in Start, so a second Start on a new instance throws on duplicate
-	/// language ids.
+	/// Static and filled by id in Start, so a second Start on a new instance replaces the entries.
 	/// </summary>
 	private static Dictionary <int, LanguageButton> _langs = new Dictionary<int, LanguageButton>();
     public Image langSelector;
@@ -33,7 +32,7 @@ public class SettingsPopup : BasicWindow
 		var languages = GetComponentsInChildren<LanguageButton>();
 		foreach (var lang in languages)
 		{
-			_langs.Add(lang.langId, lang);
+			_langs[lang.langId] = lang;
 		}
 		var id = TranslationManager.CurrentLanguageId();
 		// Throws if no child LanguageButton has the current language id.

@@ -39,9 +39,9 @@ public class SkinsManager : MonoBehaviour
         var backs = GetComponentsInChildren<BackSettings>();
         foreach (var back in backs)
         {
-            // backsCached is static, so it survives a reload while instance is reset; Add would
-            // throw on a repeated back type.
-            backsCached.Add(back.backType, back);
+            // backsCached is static, so it survives a reload while instance is reset; a repeated
+            // back type replaces the entry of the destroyed instance.
+            backsCached[back.backType] = back;
         }
 
         // Skin id 0 must exist; it is the fallback used throughout.
@@ -188,12 +188,12 @@ public class SkinsManager : MonoBehaviour
 					// Selection waits for the next lock refresh after the server grants the skin.
 					toSelectAfterRefresh = skinSettings;
 					
-					// Reports currentSkin, which is still the previous selection at this point,
-					// not the skin being unlocked.
-					Analytics.Transaction("Skin_" + SkinsManager.currentSkin.skin, 0.01m, "USD");
+					// Reports the skin being unlocked, not currentSkin, which is still the previous
+					// selection at this point.
+					Analytics.Transaction("Skin_" + skinSettings.skin, 0.01m, "USD");
 					Analytics.CustomEvent("unlockSkin", new Dictionary<string, object>
 					{
-						{ "skinName", SkinsManager.currentSkin.skin.ToString() },
+						{ "skinName", skinSettings.skin.ToString() },
 					});
 				}
 			};

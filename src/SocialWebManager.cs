@@ -173,6 +173,11 @@ public class SocialWebManager : MonoBehaviour {
 		WWW www = new WWW(VK_HTTPS_SECURE_REDIRECT, form);
 
 		yield return www;
+		// A failed upload posts nothing.
+		if (!string.IsNullOrEmpty(www.error)) {
+			Debug.LogError("Error uploading screenshot: " + www.error);
+			yield break;
+		}
 		var json = JSON.Parse(www.text);
 
 		PostVKWall(json["photo"].Value, json["server"].Value, json["hash"].Value, "Сможешь лучше? Попробуй!", GameBoard.playerId);
@@ -208,6 +213,10 @@ public class SocialWebManager : MonoBehaviour {
 
 			RenderTexture.active = tmp;
 
+			// The previous capture is released first; its upload has already encoded it.
+			if (RenderedTexture != null) {
+				Destroy(RenderedTexture);
+			}
 			RenderedTexture = new Texture2D (Width, Height, TextureFormat.RGB24, false);
 
 			// Reads from RenderTexture.active, so the shot camera's target must be made active

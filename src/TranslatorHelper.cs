@@ -2,8 +2,8 @@
  * Translates a UI Text or TextMesh on the same object when the object is enabled, and again
  * whenever Refresh is called after a language change. A component is translated only if
  * LocalizationKey is longer than two characters, in which case that key wins, or if its current
- * text starts with "@" and is used as the key. Once a translation is found, the text usually no
- * longer starts with "@", so a later Refresh without LocalizationKey leaves it unchanged.
+ * text starts with "@" and is used as the key. A key taken from a Text's own text is kept, and used
+ * again while the label still shows its translation; text that code wrote since is left unchanged.
  */
 using System;
 using UnityEngine;
@@ -15,6 +15,7 @@ public class TranslatorHelper : MonoBehaviour {
     public Text TextLabel;
     public TextMesh TextMesh;
     public string LocalizationKey; //if null we use text from TextLabel
+    private string textKey, textTranslation; // the key TextLabel's text gave, and its translation
 
     public void Refresh() {
         if (TextLabel != null)
@@ -79,6 +80,10 @@ public class TranslatorHelper : MonoBehaviour {
 
     private void TranslateText()
     {
+        if (textKey != null && TextLabel.text == textTranslation)
+        {
+            TextLabel.text = textKey;
+        }
         if (!TextLabel.text.StartsWith("@"))
         {
             if (LocalizationKey == null || LocalizationKey.Length <= 2)
@@ -94,7 +99,8 @@ public class TranslatorHelper : MonoBehaviour {
         }
         else
         {
-            transText = TranslationManager.GetTranslation(TextLabel.text);
+            textKey = TextLabel.text;
+            transText = textTranslation = TranslationManager.GetTranslation(TextLabel.text);
         }
 
         

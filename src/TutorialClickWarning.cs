@@ -49,7 +49,7 @@ public class TutorialClickWarning : MonoBehaviour {
 			this.Hide();
 		};
 		// Fades to fully transparent over 0.6 s, then hides itself.
-		LightTween.ColorTo(base.gameObject, LightTween.Hash("color", new Color(0f, 0f, 0f, 0f), "time", 0.6f, "colortype", LightTween.ColorType.graphic, "completeaction", completeAction));
+		LightTween.ColorTo(base.gameObject, LightTween.Hash("color", color0, "time", 0.6f, "colortype", LightTween.ColorType.graphic, "completeaction", completeAction));
 	}
 
 	private Vector2 ConvertScreenToRect(Vector2 pos) {

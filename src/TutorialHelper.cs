@@ -14,12 +14,13 @@ public class TutorialHelper {
 	}
 
 	/// <summary>
-	/// Raycaster is removed before the Canvas it relies on.
+	/// Raycaster is removed at once, before the Canvas it relies on, since a Canvas is not removed
+	/// while a component that requires it is still there.
 	/// </summary>
 	public static void DeinitOverlay(GameObject gameObj) {
 		GraphicRaycaster raycaster = gameObj.GetComponent<GraphicRaycaster>();
 		if (raycaster != null) {
-			MonoBehaviour.Destroy(raycaster);
+			MonoBehaviour.DestroyImmediate(raycaster);
 		}
 		Canvas canvas = gameObj.GetComponent<Canvas>();
 		if (canvas != null) {

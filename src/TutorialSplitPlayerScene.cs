@@ -111,6 +111,7 @@ public class TutorialSplitPlayerScene : ITutorialScene {
 		TutorialFadePanel.instance.TutorialSkipButtonHandler -= OnTutorialSkipButton;
 		GameBoardBase.RemoveSplitClickHandler(OnTouchManagerDoubleClick);
 		TutorialFadePanel.Instance.SplitPlayerPanelOKButtonClickHandler -= OnSplitPlayerPanelOKButton;
+		SplitButton.Instance.ModeSwitchHandler -= OnSplitButton;
 		gameBoardTutorial.EatPlayerHandler -= OnEatPlayerCollision;
 		layerSave.RestoreLayerRecursively();
 		Skip();

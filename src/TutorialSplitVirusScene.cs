@@ -57,7 +57,7 @@ public class TutorialSplitVirusScene : ITutorialScene {
         TutorialFadePanel.Instance.SplitVirusPanelOKButtonClickHandler -= OnSplitVirusPanelOKButton;
 
         GameBoardBase.EnableJoystickEvents( false);
-        SplitButton.Instance.EnableSplitEvents(true);
+        SplitButton.Instance.EnableSwitchEvents(true);
         SplitButton.Instance.GetComponent<Canvas>().sortingOrder = gameBoardTutorial.topSortingOrder;
 
         TutorialFinger.Instance.GetComponent<Canvas>().sortingOrder = gameBoardTutorial.topSortingOrder;
@@ -249,6 +249,9 @@ public class TutorialSplitVirusScene : ITutorialScene {
     private void OnTutorialSkipButton() {
 		TutorialFadePanel.instance.TutorialSkipButtonHandler -= OnTutorialSkipButton;
         TutorialFadePanel.Instance.SplitVirusPanelOKButtonClickHandler -= OnSplitVirusPanelOKButton;
+        SplitButton.Instance.ModeSwitchHandler -= OnSplitButton;
+        TutorialFadePanel.Instance.ClickHandler -= OnEatModeTouchManagerClick;
+        gameBoardTutorial.JoystickMoveHandler -= OnWaitJoystickMove;
         GameBoardBase.RemoveShootClickHandler(OnTouchManagerDoubleClick);
         gameBoardTutorial.PlayerVirusCollisionHandler -= OnPlayerVirusCollision;
         gameBoardTutorial.EatPlayerHandler -= OnEatPlayer;

@@ -210,7 +210,10 @@ public class VKAccountController : IAccountController
         // The local profile is cleared before logout, so status listeners already see IsLinked as
         // false.
         userInfo = null;
-        vkUnity.LogoutVK();
+        if (vkUnity != null)
+        {
+            vkUnity.LogoutVK();
+        }
         OnVKAuthenticateStatusChange();
     }
 

@@ -79,7 +79,7 @@ public class VertMoveInfo {
         const float t = 0.2f;
         if(_offsetDuration >= t) return;
         
-        _offsetDuration += Time.deltaTime;
+        _offsetDuration += delta;
         float p = _offsetDuration / t;
         if (p > 1) {
             p = 1;

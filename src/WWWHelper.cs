@@ -15,8 +15,7 @@ public class WWWHelper : MonoBehaviour
 
     public static void Request(string url, Action<string> callback, Action<string> errorCallback)
     {
-        // Each request creates its own GameObject, and that object stays in the scene after the
-        // request completes.
+        // Each request creates its own GameObject, which is destroyed once the request completes.
         WWWHelper helper = new GameObject("WWWHelper").AddComponent<WWWHelper>();
         helper.callback = callback;
         helper.errorCallback = errorCallback;
@@ -38,5 +37,7 @@ public class WWWHelper : MonoBehaviour
         {
             callback(www.text);
         }
+        www.Dispose();
+        Destroy(gameObject);
     }
 }

@@ -152,3 +152,35 @@ public class BattleTests
         Assert.DoesNotContain("[Exception]", small.Log + big.Log);
     }
 }
+
+/// <summary>J06 in the game built in this process: packets handed to its NetworkManager as the receive thread does.</summary>
+[Collection("engine")]
+public class BattleInProcessTests
+{
+    public BattleInProcessTests() { Engine.Game(); }
+
+    static void Receive(byte[] frame)
+    {
+        Packet packet = Constants.getPacket(BitConverter.ToInt16(frame, 2));
+        packet.setData(frame, 4);
+        packet.ReadImpl();
+        typeof(NetworkManager).GetMethod("addInPacket", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .Invoke(NetworkManager.Instance, new object[] { packet });
+    }
+
+    [Fact]
+    public void FoodRemovedBeforeItIsMadeNeverAppears()
+    {
+        const int id = 999_000_001;
+        Receive(WireTests.Frame(s =>
+        {
+            s.WriteC(0x02); s.WriteC(0x05);
+            s.WriteC(0); s.WriteH(1);
+            s.WriteC((byte)BattleObjectType.Food); s.WriteD(id); s.WriteH(1);
+            s.WriteH(BitConverter.HalfToInt16Bits((Half)3f)); s.WriteH(BitConverter.HalfToInt16Bits((Half)4f));
+        }));
+        Receive(WireTests.Frame(s => { s.WriteC(0x02); s.WriteC(0x0C); s.WriteH(1); s.WriteD(id); }));
+        UnityEngine.StandInPlayer.Wait(0.3f);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Food>(), f => f.FoodId == id);
+    }
+}

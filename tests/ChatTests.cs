@@ -171,3 +171,35 @@ public class ChatTests
         }
     }
 }
+
+/// <summary>J12 in the game built in this process, where two clicks can land in one frame.</summary>
+[Collection("engine")]
+public class ChatInProcessTests
+{
+    static void Do(string command) => Assert.EndsWith("[ok]", UnityEngine.StandInPlayer.Execute(command));
+
+    static string Screen() => UnityEngine.StandInPlayer.Execute("screen");
+
+    [Fact]
+    public void ARoomPickedWhileTheLastOneStillConnectsIsTheOnlyOneJoined()
+    {
+        Engine.Game();
+        Do("click ChatOpenButton");
+        Assert.True(Engine.RunUntil(() => !Screen().Contains("Connecting to chat")));
+        Do("click RoomRu");
+        Assert.True(Engine.RunUntil(() => !Screen().Contains("Connecting to chat")));
+        Do("type ChatInput only in ru");
+        Do("click ChatSendButton");
+        Assert.True(Engine.RunUntil(() => Screen().Contains("Message: only in ru")));
+
+        Do("click RoomRu");
+        Do("click RoomEn");
+        Assert.True(Engine.RunUntil(() => !Screen().Contains("Connecting to chat")));
+        UnityEngine.StandInPlayer.Wait(0.5f);
+        string screen = Screen();
+        Do("click ChatCloseButton");
+        UnityEngine.StandInPlayer.Wait(0.7f);
+        Assert.DoesNotContain("Chat disconnected", screen);
+        Assert.DoesNotContain("Message: only in ru", screen);
+    }
+}

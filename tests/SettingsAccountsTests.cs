@@ -88,6 +88,7 @@ public class SettingsAccountsTests
             Assert.Contains("SettingsTabs/SettingsAccountTab/Label: Аккаунт", screen);
             Assert.Contains("MainPage/EffectsToggle/Label: Эффекты", screen);
             Assert.Contains("FriendsButton/Label: Друзья", screen);
+            Assert.Contains("PlayButton/Label: Играть", screen);
         }
         using var again = OpenSettings(server, folder);
         Assert.Contains("SettingsTabs/SettingsAboutTab/Label: Об игре", again.Screen());

@@ -15,21 +15,8 @@ public class TutorialTests
         using var game = GameClient.Start(server, tutorialDone: false);
         string screen = game.WaitFor("WelcomePanel");
         Assert.DoesNotContain("SkipButton", screen);
-        game.Do("click NextButton");
-        game.WaitFor("JoystickPanel");
-        game.Do("drag JoystickBack 80 0");
-        game.WaitFor("EatPanel");
-        game.Do("click EatStartButton");
-        Chase(game, "Food", "MassPanel", 40);
-        game.Do("click MassOkButton");
-        game.Do("wait 3");
-        Chase(game, "Mass", "VirusSplitPanel", 30);
-        game.Do("click VirusOkButton");
-        game.Do("click SplitButton");
-        for (int i = 0; i < 4; i++)
-            DoubleTap(game);
-        game.WaitFor("VirusEatPanel", 10);
-        Chase(game, "Cell", "PlayerSplitPanel", 40);
+        ToVirusStep(game);
+        ToPlayerSplitStep(game);
         game.Do("click SplitOkButton");
         game.Do("click SplitButton");
         DoubleTap(game);
@@ -43,10 +30,9 @@ public class TutorialTests
         Assert.DoesNotContain("[Exception]", game.Log);
     }
 
-    [Fact]
-    public void SkipInALaterStepOfASecondStartEndsTheTutorialOnce()
+    /// <summary>A start after a first one that left the tutorial at its joystick step: the welcome panel shows Skip.</summary>
+    static GameClient SecondStart(ServerProcess server)
     {
-        using var server = ServerProcess.Start();
         string folder;
         using (var first = GameClient.Start(server, tutorialDone: false))
         {
@@ -55,8 +41,17 @@ public class TutorialTests
             first.WaitFor("JoystickPanel");
             folder = first.DataFolder;
         }
-        using var game = GameClient.Start(server, folder, tutorialDone: false);
+        var game = GameClient.Start(server, folder, tutorialDone: false);
         Assert.Contains("TutorialFadePanel/SkipButton", game.WaitFor("WelcomePanel"));
+        return game;
+    }
+
+    [Fact]
+    public void SkipInALaterStepOfASecondStartEndsTheTutorialOnce()
+    {
+        using var server = ServerProcess.Start();
+        using var game = SecondStart(server);
+        string folder = game.DataFolder;
         game.Do("click NextButton");
         game.Do("drag JoystickBack 80 0");
         game.WaitFor("EatPanel");
@@ -67,6 +62,54 @@ public class TutorialTests
         // The finished joystick step must not end the tutorial a second time.
         Assert.Single(Regex.Matches(game.Log, "tutorialTime \\{sceneName=scene_2,"));
         Assert.DoesNotContain("[Exception]", game.Log);
+    }
+
+    /// <summary>Skip after the OK of a split step: in the battle then, the split button's mode switch is the
+    /// battle's alone.</summary>
+    [Theory]
+    [InlineData("VirusOkButton")]
+    [InlineData("SplitOkButton")]
+    public void SkipAfterASplitStepsOkLeavesTheSplitButtonToTheBattle(string ok)
+    {
+        using var server = ServerProcess.Start();
+        using var game = SecondStart(server);
+        ToVirusStep(game);
+        if (ok == "SplitOkButton")
+            ToPlayerSplitStep(game);
+        game.Do("click " + ok);
+        game.Do("click SkipButton");
+        game.WaitFor("GameStartPanel/Title: Players online");
+        game.Do("click PlayButton");
+        game.WaitFor("Cell(Clone)/Mass");
+        int before = game.Log.Length;
+        game.Do("click SplitButton");
+        game.Do("wait 0.3");
+        Assert.DoesNotContain("[Exception]", game.Log.Substring(before));
+    }
+
+    /// <summary>From the welcome panel through the joystick, eating and mass steps to the virus step's panel.</summary>
+    static void ToVirusStep(GameClient game)
+    {
+        game.Do("click NextButton");
+        game.WaitFor("JoystickPanel");
+        game.Do("drag JoystickBack 80 0");
+        game.WaitFor("EatPanel");
+        game.Do("click EatStartButton");
+        Chase(game, "Food", "MassPanel", 40);
+        game.Do("click MassOkButton");
+        game.Do("wait 3");
+        Chase(game, "Mass", "VirusSplitPanel", 30);
+    }
+
+    /// <summary>Through the virus step (the mode switch, four shots, eating the pieces) to the player split step's panel.</summary>
+    static void ToPlayerSplitStep(GameClient game)
+    {
+        game.Do("click VirusOkButton");
+        game.Do("click SplitButton");
+        for (int i = 0; i < 4; i++)
+            DoubleTap(game);
+        game.WaitFor("VirusEatPanel", 10);
+        Chase(game, "Cell", "PlayerSplitPanel", 40);
     }
 
     /// <summary>Two clicks on the board in a row: a double tap at the screen centre.</summary>

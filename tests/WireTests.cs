@@ -10,7 +10,7 @@ namespace Tests;
 public class WireTests
 {
     /// <summary>Writes a packet as NetworkManager.SendPacket does: size first, then the bytes, the length in front.</summary>
-    static byte[] Frame(Action<NetOutputStream> write)
+    internal static byte[] Frame(Action<NetOutputStream> write)
     {
         var size = new PacketSizeCalculator();
         write(size);
@@ -97,6 +97,21 @@ public class WireTests
         Assert.Equal((3, "TAG", power, -1L), (clan.clanId, clan.shortName, clan.power, clan.dissolveTime));
     }
 
+    /// <summary>A stream that hands over one byte a read, as a network stream may.</summary>
+    sealed class OneByteReads(byte[] data) : MemoryStream(data)
+    {
+        public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 1));
+    }
+
+    [Fact]
+    public void AzPacketStringsArrivingOverSeveralReadsAreReadWhole()
+    {
+        byte[] bytes = { 0x14, 0x04, 4, 0, (byte)'A', (byte)'n', (byte)'n', (byte)'a', 1, 0, 7, 0, 0, 0 };
+        var message = Assert.IsType<AZPackets.CharacterNotifications>(AZPackets.read(new OneByteReads(bytes)));
+        Assert.Equal("Anna", message.getCharacterName());
+        Assert.Equal(new[] { 7 }, message.getNotificationCodes());
+    }
+
     [Fact]
     public void FramesArrivingInPiecesAndTogetherAreCutAndDispatched()
     {
@@ -119,7 +134,10 @@ public class WireTests
         foreach (var piece in first.Chunk(3)) { net.Write(piece); net.Flush(); Thread.Sleep(30); }
         net.Write(Login(2).Concat(Login(3)).ToArray());
         Assert.True(Engine.RunUntil(() => received.Count == 3), "received " + received.Count);
-        Assert.Equal(new[] { 1, 2, 3 }, received);
+        // A frame of an unknown id between two others in one read is dropped; the one after it still comes.
+        net.Write(Login(4).Concat(Frame(s => { s.WriteC(0x7F); s.WriteC(0x7F); s.WriteD(0); })).Concat(Login(5)).ToArray());
+        Assert.True(Engine.RunUntil(() => received.Count == 5), "received " + received.Count);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, received);
         manager.Disconnect();
         UnityEngine.Object.Destroy(manager.gameObject);
         instance.SetValue(null, gameManager);

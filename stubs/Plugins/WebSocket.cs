@@ -72,6 +72,11 @@ public class WebSocket
             return;
         }
         closing = true;
+        if (socket.State == WebSocketState.Connecting)
+        {
+            // A connect still under way is given up, so the socket does not open after Close.
+            cancel.Cancel();
+        }
         cancel.CancelAfter(2000);
         sending = CloseAfter(sending);
     }

@@ -112,7 +112,7 @@ public sealed class ServerProcess : ChildProcess
     /// <summary>WWW_HOST_MAP that sends the game's server list request to this server.</summary>
     public string HostMap => $"serverlist.example=http://127.0.0.1:{HttpPort}";
 
-    static int FreePort()
+    internal static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -134,15 +134,16 @@ public sealed class GameClient : ChildProcess
     }
 
     /// <summary>Starts a player; with a server its list is fetched from it, else no server is reachable.
-    /// tutorialDone presets the data folder as a player who finished the tutorial before.</summary>
-    public static GameClient Start(ServerProcess server = null, string dataFolder = null, bool tutorialDone = true)
+    /// tutorialDone presets the data folder as a player who finished the tutorial before; hostMap, when given,
+    /// sends the server list request elsewhere.</summary>
+    public static GameClient Start(ServerProcess server = null, string dataFolder = null, bool tutorialDone = true, string hostMap = null)
     {
         dataFolder ??= Directory.CreateTempSubdirectory("player").FullName;
         string prefs = Path.Combine(dataFolder, "PlayerPrefs.json");
         if (tutorialDone && !File.Exists(prefs))
             File.WriteAllText(prefs, "{\"TutorialComplete\":[\"int\",\"1\"],\"TutorialFirstStart\":[\"int\",\"0\"]}");
         var environment = new Dictionary<string, string>();
-        environment["WWW_HOST_MAP"] = server != null ? server.HostMap : "serverlist.example=http://127.0.0.1:9";
+        environment["WWW_HOST_MAP"] = hostMap ?? (server != null ? server.HostMap : "serverlist.example=http://127.0.0.1:9");
         return new GameClient(dataFolder, environment);
     }
 

@@ -101,6 +101,12 @@ namespace UnityEngine
             }
         }
 
+        // Destroys the object at once, as Unity's DestroyImmediate does.
+        public static void DestroyImmediate(Object obj)
+        {
+            PlayerLoop.DestroyNow(obj);
+        }
+
         // Scenes are never unloaded here, so every object already survives a "load".
         public static void DontDestroyOnLoad(Object target)
         {
