@@ -159,11 +159,8 @@ public class BattleInProcessTests
 {
     public BattleInProcessTests() { Engine.Game(); }
 
-    static void Receive(byte[] frame)
+    static void Receive(Packet packet)
     {
-        Packet packet = Constants.getPacket(BitConverter.ToInt16(frame, 2));
-        packet.setData(frame, 4);
-        packet.ReadImpl();
         typeof(NetworkManager).GetMethod("addInPacket", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
             .Invoke(NetworkManager.Instance, new object[] { packet });
     }
@@ -172,14 +169,14 @@ public class BattleInProcessTests
     public void FoodRemovedBeforeItIsMadeNeverAppears()
     {
         const int id = 999_000_001;
-        Receive(WireTests.Frame(s =>
+        Receive(WireTests.Decode<SpawnObjects>(WireTests.Frame(s =>
         {
             s.WriteC(0x02); s.WriteC(0x05);
             s.WriteC(0); s.WriteH(1);
             s.WriteC((byte)BattleObjectType.Food); s.WriteD(id); s.WriteH(1);
-            s.WriteH(BitConverter.HalfToInt16Bits((Half)3f)); s.WriteH(BitConverter.HalfToInt16Bits((Half)4f));
-        }));
-        Receive(WireTests.Frame(s => { s.WriteC(0x02); s.WriteC(0x0C); s.WriteH(1); s.WriteD(id); }));
+            WireTests.WriteHalf(s, 3f); WireTests.WriteHalf(s, 4f);
+        })));
+        Receive(WireTests.Decode<RemoveObject>(WireTests.Frame(s => { s.WriteC(0x02); s.WriteC(0x0C); s.WriteH(1); s.WriteD(id); })));
         UnityEngine.StandInPlayer.Wait(0.3f);
         Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Food>(), f => f.FoodId == id);
     }

@@ -22,7 +22,7 @@ public class WireTests
     }
 
     /// <summary>Decodes a frame as NetworkManager does: the id picks the class, the payload follows it.</summary>
-    static T Decode<T>(byte[] frame) where T : Packet
+    internal static T Decode<T>(byte[] frame) where T : Packet
     {
         Packet packet = Constants.getPacket(BitConverter.ToInt16(frame, 2));
         packet.setData(frame, 4);
@@ -30,7 +30,7 @@ public class WireTests
         return Assert.IsType<T>(packet);
     }
 
-    static void WriteHalf(NetOutputStream s, float v) => s.WriteH(BitConverter.HalfToInt16Bits((Half)v));
+    internal static void WriteHalf(NetOutputStream s, float v) => s.WriteH(BitConverter.HalfToInt16Bits((Half)v));
 
     [Fact]
     public void PlayerConnectedReadsIntsStringsColourShortAndByte()
