@@ -39,7 +39,7 @@ public class ChatEntry : MonoBehaviour
         // The clan tag is prefixed only when both a clan id above zero and a non-empty tag are
         // present.
         if (chatMessage.clanId > 0 && !string.IsNullOrEmpty(chatMessage.clanTag))
-            nick.text = string.Format("<color={0}>{1}</color><color=black>|</color>{2}", "black", chatMessage.clanTag, message.name);
+            nick.text = string.Format("<color={0}>{1}</color><color=black>|</color>{2}", Config.CLAN_COLOR_CHAT, chatMessage.clanTag, message.name);
         else
             nick.text = message.name;
         text.text = chatMessage.message;

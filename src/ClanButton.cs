@@ -15,7 +15,7 @@ public class ClanButton : MonoBehaviour
 	void PlayerInfo(object pack)
 	{
 		//Clan should be enabled at level 5
-		if (!GameBoard.accInfo.haveClan && GameBoard.accInfo.level < 5) // 5 level
+		if (!GameBoard.accInfo.haveClan && GameBoard.accInfo.level < Config.CLAN_MIN_PLAYER_LEVEL) // 5 level
 		{
 			this.gameObject.SetActive(false);
 		}
@@ -31,7 +31,7 @@ public class ClanButton : MonoBehaviour
 	void OnEnable()
 	{
 		//Clan should be enabled at level 5
-		if (!GameBoard.accInfo.haveClan && GameBoard.accInfo.level < 5) // 5 level
+		if (!GameBoard.accInfo.haveClan && GameBoard.accInfo.level < Config.CLAN_MIN_PLAYER_LEVEL) // 5 level
 		{
 			this.gameObject.SetActive(false);
 		}
