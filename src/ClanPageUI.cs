@@ -68,7 +68,7 @@ public class ClanPageUI : MonoBehaviour
 		var useEntries = MyClanInfo.members;
 
 		//сортировка по экспе
-		useEntries.Sort ((ClanEntry p1, ClanEntry p2) => { return (int)p2.exp.CompareTo(p1.exp); } );
+		useEntries.Sort ((ClanEntry p1, ClanEntry p2) => { return p2.exp.CompareTo(p1.exp); } );
 
 
 		clanLongName.text = MyClanInfo.longName;
