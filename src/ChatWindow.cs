@@ -338,8 +338,7 @@ public class ChatWindow : MonoBehaviour {
 		// Caps the list at 50; two are removed per overflow so the count drops below the cap.
 		if (activeMesssages.Count > 50) {
 			for (int i = 0; i < 2; ++i) { // Remove it faster then possible add
-				ChatEntry deleteEntry = activeMesssages.Dequeue();
-				Spawner.Return(Spawner.Type.Chat, deleteEntry.gameObject);
+				Spawner.Return(Spawner.Type.Chat, activeMesssages.Dequeue().gameObject);
 			}
 		}
 	}

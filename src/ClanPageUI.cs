@@ -104,8 +104,7 @@ public class ClanPageUI : MonoBehaviour
 			var newEntry = Spawner.Spawn (Spawner.Type.ClanEntry);
 			newEntry.transform.localScale = Vector3.one;
 			newEntry.transform.localPosition = Vector3.zero;
-			var wind = newEntry.GetComponent<ClanWindowEntry> ();
-			wind.UpdateData (entry);
+			newEntry.GetComponent<ClanWindowEntry> ().UpdateData (entry);
 			// Moving each new row last keeps the on-screen order equal to the sorted exp order.
 			newEntry.transform.SetAsLastSibling ();
 		}

@@ -43,8 +43,7 @@ public class ClanWindowEntry : MonoBehaviour
         deleteButton.SetActive(MyClanInfo.leaderId == GameBoard.playerId && GameBoard.playerId != fe.playerId);
         Crown.gameObject.SetActive(fe.isLeader);
         // Negative last-seen values are clamped to 0 before formatting.
-        var lastOnline = TimeUtils.ConvertSecondsToString(Mathf.Max(0, fe.lastSeenOnline));
-        lastOnlineText.text = lastOnline;
+        lastOnlineText.text = TimeUtils.ConvertSecondsToString(Mathf.Max(0, fe.lastSeenOnline));
     }
 
     /// <summary>

@@ -51,8 +51,7 @@ public class FriendWindowEntry : MonoBehaviour
             roomType = fe.roomType;
             // The server label reads as the server id, a colon, then the room index from
             // ServersHolder.
-            string index = ServersHolder.GetRoomIndex(cluster, serverId, roomId);
-            serverText.text = serverId + ":" + index;
+            serverText.text = serverId + ":" + ServersHolder.GetRoomIndex(cluster, serverId, roomId);
         }
         playerId = fe.friendId;
         tagText.text = fe.tag;
@@ -60,8 +59,7 @@ public class FriendWindowEntry : MonoBehaviour
         levelImage.color = ColorUtils.GetPlayerLevelColor(fe.level);
         levelText.text = fe.level.ToString();
         // Negative last-seen values are clamped to 0 before formatting.
-        var lastOnline = TimeUtils.ConvertSecondsToString(Mathf.Max(0, fe.lastSeenOnline));
-        lastOnlineText.text = lastOnline;
+        lastOnlineText.text = TimeUtils.ConvertSecondsToString(Mathf.Max(0, fe.lastSeenOnline));
     }
 
     /// <summary>

@@ -37,8 +37,7 @@ public class FriendsTabManager : TabManager {
             // Pooled objects may keep an old scale and position, so both are reset.
             gO.transform.localScale = Vector3.one;
             gO.transform.localPosition = Vector3.zero;
-            FriendWindowEntry entry = gO.GetComponent<FriendWindowEntry>();
-            entry.UpdateData(friend);
+            gO.GetComponent<FriendWindowEntry>().UpdateData(friend);
         }
     }
 }

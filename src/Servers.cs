@@ -38,8 +38,7 @@ public class ClusterEntry
 			}
 			else 
 			{
-				ServerEntry server = new ServerEntry(ct, id, sNode);
-				servers.Add(id, server);
+				servers.Add(id, new ServerEntry(ct, id, sNode));
 			}	
         }
     }
@@ -65,9 +64,7 @@ public class ClusterEntry
         // the upper one, so with 3 servers it yields 0, 1 or 2.
         List<int> serverIds = new List<int>(servers.Keys);
 
-        int result = UnityEngine.Random.Range(0, serverIds.Count);
-
-        return servers[serverIds[result]];
+        return servers[serverIds[UnityEngine.Random.Range(0, serverIds.Count)]];
     }
 
     public override string ToString()

@@ -32,8 +32,7 @@ public class ServersListPanel : TabManager
 
 		// Rows placed in the scene at edit time are removed so the pooled rows in roomLines are
 		// the only rows on the page.
-		ServerLine[] lines = PageRoot.GetComponentsInChildren<ServerLine>(true);
-		foreach (ServerLine line in lines)
+		foreach (ServerLine line in PageRoot.GetComponentsInChildren<ServerLine>(true))
 			Destroy(line.gameObject);
 
 		OrderClusters();
@@ -200,8 +199,7 @@ public class ServersListPanel : TabManager
 				return indexCmp;
 
 			//Same clusters, same indexes...
-			int onlineCmp = r2.online.CompareTo(r1.online); //We count online descending
-			return onlineCmp;
+			return r2.online.CompareTo(r1.online); //We count online descending
 		});
 
 		HideEmptyTabs();
@@ -253,8 +251,7 @@ public class ServersListPanel : TabManager
 				lineGO.transform.SetParent(PageRoot.transform);
 				lineGO.transform.localPosition = Vector3.zero;
 				lineGO.transform.localScale = Vector3.one;
-				ServerLine line = lineGO.GetComponent<ServerLine>();
-				roomLines.Add(line);
+				roomLines.Add(lineGO.GetComponent<ServerLine>());
 			}
 		}
 	}
@@ -269,9 +266,7 @@ public class ServersListPanel : TabManager
 		}
 		for (int i = 0; i < roomsOfGivenType.Count; i++)
 		{
-			RoomEntry roomEntry = roomsOfGivenType[i];
-			ServerLine line = roomLines[i];
-			line.Setup(roomEntry);
+			roomLines[i].Setup(roomsOfGivenType[i]);
 		}
 	}
 
