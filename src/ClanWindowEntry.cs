@@ -26,24 +26,24 @@ public class ClanWindowEntry : MonoBehaviour
     /// <summary>
     /// Nick colour priority: the local player first, then online members, then offline ones.
     /// </summary>
-    public void UpdateData(ClanEntry fe)
+    public void UpdateData(ClanEntry member)
     {
-        playerId = fe.playerId;
-        nickText.text = fe.nick;
-        if(fe.playerId == GameBoard.playerId){
+        playerId = member.playerId;
+        nickText.text = member.nick;
+        if(member.playerId == GameBoard.playerId){
             nickText.color = Config.MY_NICK_COLOR;
-        }else if(fe.online){
+        }else if(member.online){
             nickText.color = Color.black;
         }else{
             nickText.color = Config.CLAN_OFFLINE_NICK;
         }
-        levelImage.color = ColorUtils.GetPlayerLevelColor(fe.level);
-        levelText.text = fe.level.ToString();
+        levelImage.color = ColorUtils.GetPlayerLevelColor(member.level);
+        levelText.text = member.level.ToString();
         // Only the clan leader sees delete buttons, and never on their own row.
-        deleteButton.SetActive(MyClanInfo.leaderId == GameBoard.playerId && GameBoard.playerId != fe.playerId);
-        Crown.gameObject.SetActive(fe.isLeader);
+        deleteButton.SetActive(MyClanInfo.leaderId == GameBoard.playerId && GameBoard.playerId != member.playerId);
+        Crown.gameObject.SetActive(member.isLeader);
         // Negative last-seen values are clamped to 0 before formatting.
-        lastOnlineText.text = TimeUtils.ConvertSecondsToString(Mathf.Max(0, fe.lastSeenOnline));
+        lastOnlineText.text = TimeUtils.ConvertSecondsToString(Mathf.Max(0, member.lastSeenOnline));
     }
 
     /// <summary>
