@@ -97,7 +97,7 @@ public class AchievementManager : MonoBehaviour {
 		if (!AccountManager.Instance.GooglePlayController.IsAuthenticated ()) {
 
 			AccountManager.Instance.GooglePlayController.Authenticate((success) => {
-				callback ((bool)success);
+				callback (success);
 			});
 		} else {
 			callback (true);
@@ -108,7 +108,7 @@ public class AchievementManager : MonoBehaviour {
 	private void TryInitAppleCenter(System.Action<bool> callback) {
 		if (!AccountManager.Instance.AppleGameController.IsAuthenticated ()) {
 			AccountManager.Instance.AppleGameController.Authenticate((success) => {
-				callback ((bool)success);
+				callback (success);
 			});
 		} else {
 			callback (true);

@@ -26,7 +26,7 @@ public class CoinsManager : MonoBehaviour
     canvasRoot = transform.root.GetComponent<RectTransform>();
     for (int i = 0; i < 10; i++)
     {
-      GameObject newCoin = (GameObject)(GameObject.Instantiate(coinPrefab));
+      GameObject newCoin = GameObject.Instantiate(coinPrefab);
       newCoin.transform.SetParent(this.transform);
       newCoin.transform.localScale = Vector3.one;
       newCoin.SetActive(false);

@@ -45,7 +45,7 @@ public class VKAccountController : IAccountController
         var items = (VKUnity[]) UnityEngine.Object.FindObjectsOfType(typeof(VKUnity));
         if (items.Length != 1)
         {
-            Debug.LogError((object) "VKUnity script count on scene != 1");
+            Debug.LogError("VKUnity script count on scene != 1");
         }
         // Init unity vk interface object
         vkUnity = items.Length > 0 ? items[0] : null;
