@@ -31,7 +31,6 @@ public class AppleGameCenterAccountController : IAccountController {
 	/// </summary>
 	public void LoadLastSession(GameAccountInfo data) {
 		if (data.isApple) {
-			var oldUserInfo = userInfo;
 			userInfo = new UserInfo(data.appleUserDisplayName, data.appleUserId);
 		} else {
 			userInfo = null;

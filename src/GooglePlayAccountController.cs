@@ -30,7 +30,6 @@ public class GooglePlayAccountController : IAccountController {
 
 	public void LoadLastSession(GameAccountInfo data) {
 		if (data.isGoogle) {
-			var oldUserInfo = userInfo;
 			userInfo = new UserInfo(data.googleUserName, data.googleUserId);
 		} else {
 			userInfo = null;

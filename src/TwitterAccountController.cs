@@ -29,7 +29,6 @@ public class TwitterAccountController : IAccountController {
 
 	public void LoadLastSession(GameAccountInfo data) {
 		if (data.isTwitter) {
-			var oldUserInfo = userInfo;
 			userInfo = new UserInfo();
 			userInfo.userName = data.twUserName;
 			userInfo.userId = data.twUserId;
