@@ -83,13 +83,13 @@ public class TwitterAccountController : IAccountController {
 						Action<TWResult> dataCompleteHandler = null;
 						// userInfo is set only if the data request succeeds and the manager has a
 						// user. Otherwise it stays null from the sign-out.
-						dataCompleteHandler = (result2) => {
-							Debug.Log("AuthenticateTwitter 2 >> " + result2.IsSucceeded);
+						dataCompleteHandler = (userDataResult) => {
+							Debug.Log("AuthenticateTwitter 2 >> " + userDataResult.IsSucceeded);
 							SA_Singleton<AndroidTwitterManager>.Instance.OnUserDataRequestCompleteAction -= dataCompleteHandler;
 							dataCompleteHandler = null;
 							
-							Debug.Log("OnTwitterUserDataRequestCompleteAction 3 >> " + result2.IsSucceeded);
-							if(result2.IsSucceeded) {
+							Debug.Log("OnTwitterUserDataRequestCompleteAction 3 >> " + userDataResult.IsSucceeded);
+							if(userDataResult.IsSucceeded) {
 								//Getting instanse of the user at TM
 								var twitterUserInfo = SA_Singleton<AndroidTwitterManager>.Instance.userInfo;
 								if(twitterUserInfo != null) {

@@ -127,11 +127,11 @@ public class VKAccountController : IAccountController
         // or the name differs; with no token it does nothing.
         if (userInfo == null || userInfo.userId != accessToken.userId || userInfo.userFullName != userFullName)
         {
-            var uu = new UserInfo();
-            uu.userFullName = userFullName;
-            uu.userId = accessToken.userId;
+            var newUserInfo = new UserInfo();
+            newUserInfo.userFullName = userFullName;
+            newUserInfo.userId = accessToken.userId;
             var old = userInfo;
-            userInfo = uu;
+            userInfo = newUserInfo;
             OnVKUserChange(old, userInfo);
         }
     }
@@ -237,12 +237,12 @@ public class VKAccountController : IAccountController
             return null;
         }
         
-        var vKAccessToken = vkUnity.GetVKAccessToken();
-        if (vKAccessToken == null)
+        var accessToken = vkUnity.GetVKAccessToken();
+        if (accessToken == null)
         {
             return null;
         }
-        return vKAccessToken.accessToken;
+        return accessToken.accessToken;
 
     }
 
