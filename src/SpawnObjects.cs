@@ -65,10 +65,8 @@ public class SpawnObjects : Packet
             objectsList[i].y = ReadHFloat();
             if (inertia)
             {
-                objectsList[i].inertia = ReadVec2Half();;
+                objectsList[i].inertia = ReadVec2Half();
             }
-
-            objectsList[i] = objectsList[i];
         }
     }
 }
