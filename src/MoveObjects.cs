@@ -32,12 +32,12 @@ public class MoveObjects : Packet
         count = ReadH();
         for (int i = 0; i < count; i++)
         {
-            ObjectStruct tmp = new ObjectStruct();
-            tmp.id = ReadD();
-            tmp.x = ReadHFloat();
-            tmp.y = ReadHFloat();
-            tmp.velocity = ReadVec2Half();
-            objectsList.Add(tmp);
+            ObjectStruct entry = new ObjectStruct();
+            entry.id = ReadD();
+            entry.x = ReadHFloat();
+            entry.y = ReadHFloat();
+            entry.velocity = ReadVec2Half();
+            objectsList.Add(entry);
         }
     }
 }
