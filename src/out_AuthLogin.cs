@@ -19,7 +19,7 @@ public class out_AuthLogin : INetOutPacket {
         stream.WriteC(0); stream.WriteC(1);
 
         stream.WriteD(playerId);
-        stream.WriteD(19);
+        stream.WriteD(Config.BUNDLE_CODE);
         stream.WriteASCII(SettingsManager.currentAccessToken);
         stream.WriteD(roomId);
         stream.WriteD(roomType);
