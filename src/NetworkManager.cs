@@ -223,10 +223,10 @@ public class NetworkManager : MonoBehaviour
         }
     }
 
-    public void setDisconnectState(int result, string par1)
+    public void setDisconnectState(int result, string message)
     {
         onDisconnectCallbackResult = result;
-        onDisconnectCallbackMessage = par1;
+        onDisconnectCallbackMessage = message;
     }
 
     void EmptyCallback(int res, string mess)
@@ -249,8 +249,7 @@ public class NetworkManager : MonoBehaviour
             if (!regexMatch.Success)
             {
                 //get ip addr
-                var hostEntry = Dns.GetHostEntry(addressStr);
-                ipaddress = hostEntry.AddressList[0];
+                ipaddress = Dns.GetHostEntry(addressStr).AddressList[0];
             }
             else
             {
@@ -415,14 +414,14 @@ public class NetworkManager : MonoBehaviour
     /// Writes the packet twice: once into PacketSizeCalculator to learn its size, then into a
     /// stream of exactly that size. Write must therefore produce the same bytes both times.
     /// </summary>
-    public bool SendPacket(INetOutPacket Packet)
+    public bool SendPacket(INetOutPacket packet)
     {
         if (SocketConnected())
         {
             PacketSizeCalculator calc = new PacketSizeCalculator();
-            Packet.Write(calc);
+            packet.Write(calc);
             ByteArrayOutputStream NetStream = new ByteArrayOutputStream(calc.PacketSize);
-            Packet.Write(NetStream);
+            packet.Write(NetStream);
             SendPacket(NetStream.GetData());
             return true;
         }
