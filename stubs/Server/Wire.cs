@@ -1,4 +1,4 @@
-// Stand-in for the game servers' side of the wire encoding (see the contract): little-endian
+// Stand-in for the game servers' side of the wire encoding: little-endian
 // packet writer and reader, frames [u16 length][group byte][id byte][payload].
 using System.Text;
 
