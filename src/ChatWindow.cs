@@ -369,11 +369,11 @@ public class ChatWindow : MonoBehaviour {
 				// Every reply is parsed twice: first for its action name, then as the concrete
 				// message type.
 				BaseChatAction baseMessage = JsonUtility.FromJson<BaseChatAction>(reply);
-				if (baseMessage.action == "message") {
+				if (baseMessage.action == ChatMessageIn.ACTION) {
 					AddMessage(JsonUtility.FromJson<ChatMessageIn>(reply));
-				} else if (baseMessage.action == "friendRequest") {
+				} else if (baseMessage.action == FriendRequestIn.ACTION) {
 					AddFriendRequest(JsonUtility.FromJson<FriendRequestIn>(reply));
-				} else if (baseMessage.action == "requestClanInvite") {
+				} else if (baseMessage.action == ClanInviteIn.ACTION) {
 					AddClanRequest(JsonUtility.FromJson<ClanInviteIn>(reply));
 				} else {
 					Debug.Log("Received unknown: " + reply);

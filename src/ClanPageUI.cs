@@ -175,7 +175,7 @@ public class ClanPageUI : MonoBehaviour
 		descriptionInput.gameObject.SetActive (false);
 		// The label shows the new text at once, before the server answers the edit request.
 		description.text = descriptionInput.text;
-		NetworkManager.Instance.SendPacket (new RequestEditClan (1, description.text));
+		NetworkManager.Instance.SendPacket (new RequestEditClan (RequestEditClan.FIELD_DESC, description.text));
 	}
 
 	void ClanCreateError(System.Object param){
@@ -185,13 +185,13 @@ public class ClanPageUI : MonoBehaviour
 		InputTag.colors = normalColors;
 		InputName.colors = normalColors;
 
-		if (errorCode == 1 || errorCode == 2) {
+		if (errorCode == ClanCreateResult.ERROR_TAG_BUSY || errorCode == ClanCreateResult.ERROR_WRONG_TAG) {
 			var tc = InputTag.colors;
 			tc.normalColor = new Color(1f,0.5f,0.5f,1f);
 			InputTag.colors = tc;
 		}
 
-		if (errorCode == 3) {
+		if (errorCode == ClanCreateResult.ERROR_WRONG_NAME) {
 			var tc = InputName.colors;
 			tc.normalColor = new Color(1f,0.5f,0.5f,1f);
 			InputName.colors = tc;
