@@ -29,8 +29,8 @@ public class FeedButton : MonoBehaviour
 
 	public void Clicked()
 	{
-		Debug.Log("clicked shoot: " + GameBoardBase.GetCplitShootPoint());
-		ClickHandler(GameBoardBase.GetCplitShootPoint());
+		Debug.Log("clicked shoot: " + GameBoardBase.GetSplitShootPoint());
+		ClickHandler(GameBoardBase.GetSplitShootPoint());
 	}
 
 	public static void SetControlV2(bool enabled)

@@ -107,7 +107,7 @@ public class GameBoardBase : MonoBehaviour
 		return Joystick.normal;
 	}
 
-	public static Vector2 GetCplitShootPoint()
+	public static Vector2 GetSplitShootPoint()
 	{
 		return Joystick.lastNormalizedWorldPoint;
 	}

@@ -92,7 +92,7 @@ public class SplitButton : MonoBehaviour
 		if (!SettingsManager.controlsV2)
 			ModeSwitchHandler();
 		else if (enableSplitEventsFlag)
-			SplitHandler(GameBoardBase.GetCplitShootPoint());
+			SplitHandler(GameBoardBase.GetSplitShootPoint());
 	}
 
 	/// <summary>
