@@ -210,8 +210,8 @@ public class DeformableController : CellController
         _deformationTImeout -= Time.deltaTime;
         if (_visible && _deformationTImeout <= 0)
         {
-            HandleDeformation(0.06f);
-            _deformationTImeout = 0.06f;
+            HandleDeformation(Config.DEFORMATION_CALCULATION_DELAY);
+            _deformationTImeout = Config.DEFORMATION_CALCULATION_DELAY;
         }
     }
 

@@ -179,7 +179,7 @@ public class GameBoard : MonoBehaviour
 			string platform = Application.platform.ToString();
 			
 			string proto = "https";
-			string uristring = proto + "://serverlist.example/serverlist.php?bundleCode=" + 19 + "&platform=" + platform;
+			string uristring = proto + "://serverlist.example/serverlist.php?bundleCode=" + Config.BUNDLE_CODE + "&platform=" + platform;
 
 			WWW www = new WWW(uristring);
 			

@@ -31,14 +31,14 @@ public class Player {
     public string LeaderName {
         get {
             if (string.IsNullOrEmpty(name))
-                return withClanTag("Unnamed Cell", "#333333");
-            return withClanTag(name, "#333333");
+                return withClanTag("Unnamed Cell", Config.CLAN_COLOR_LEADER);
+            return withClanTag(name, Config.CLAN_COLOR_LEADER);
         }
     }
 
     public string NameWithClanTag {
         get {
-            return withClanTag(name, "#CCCCCC");
+            return withClanTag(name, Config.CLAN_COLOR_FIELD);
         }
     }
 

@@ -62,7 +62,7 @@ public class TouchManager : MonoBehaviour, IPointerClickHandler, IDragHandler, I
             }
         }
         _doubleClick = true;
-        Invoke("ResetDoubleClick", 0.35f);
+        Invoke("ResetDoubleClick", Config.CLICK_DELAY);
     }
 
     public delegate void DragEvent(PointerEventData ped);

@@ -76,7 +76,7 @@ public class VertMoveInfo {
     }
 
     private void TickOffset(float delta) {
-        const float t = 0.2f;
+        const float t = Config.VERTEX_OFFSET_DURATION;
         if(_offsetDuration >= t) return;
         
         _offsetDuration += delta;
@@ -105,7 +105,7 @@ public class VertMoveInfo {
         if(off == _offsetTo) return;
 
         if(chooseMax == false || off > _offsetTo) {
-            const float t = 0.2f;
+            const float t = Config.VERTEX_OFFSET_DURATION;
             if (_offsetAmount == 0 || _offsetDuration >= t) {
                 _offsetDuration = 0f;
             }
