@@ -197,12 +197,12 @@ public class GameBoard : MonoBehaviour
 
 			// Counts down five seconds before each retry. The fourth failure gives up without
 			// invoking the callback.
-			int w = 5;
-			while (w > 0)
+			int seconds = 5;
+			while (seconds > 0)
 			{
-				gsp.SetTitle("No connection to server, retry in " + w);
+				gsp.SetTitle("No connection to server, retry in " + seconds);
 				yield return new WaitForSeconds(1f);
-				w--;
+				seconds--;
 			}
 
 			retry++;
@@ -564,11 +564,11 @@ public class GameBoard : MonoBehaviour
 			{
 				// The list is sorted by PlayersOrderRefresher, so index 0 is the heaviest player
 				// as of the last 0.51 s pass. The target is re-checked every 5 s.
-				Player tP = _playersSortedByMass[0];
-				if (tP.id != _mySpectratePlayerId)
+				Player topPlayer = _playersSortedByMass[0];
+				if (topPlayer.id != _mySpectratePlayerId)
 				{
 					_me.Clear();
-					_mySpectratePlayerId = tP.id;
+					_mySpectratePlayerId = topPlayer.id;
 					foreach (PlayerController cellController in _playersCells.Values)
 					{
 						if (cellController.OwnerId == _mySpectratePlayerId)
@@ -746,8 +746,7 @@ public class GameBoard : MonoBehaviour
 
 	private void AuthLoginResultProcess(AuthLoginResult packet)
 	{
-		int result = packet.result;
-		switch (result)
+		switch (packet.result)
 		{
 			case 0:
 			{
@@ -855,11 +854,11 @@ public class GameBoard : MonoBehaviour
 			MarkerManager.instance.Refresh();
 			Joystick.Reset();
 
-			bool b = accInfo.isShowMass();
+			bool showMass = accInfo.isShowMass();
 
 			foreach (var pc in FindObjectsOfType<PlayerController>())
 			{
-				pc.SetMassShowBooster(b);
+				pc.SetMassShowBooster(showMass);
 			}
 
 		}
@@ -954,23 +953,23 @@ public class GameBoard : MonoBehaviour
 					massObject.transform.position = new Vector3(o.x, o.y, 0);
 					MassController massC = massObject.GetComponent<MassController>();
 					massC.Init(o.id, o.mass);
-					MassSkin msskinid = (MassSkin)o.skinId;
+					MassSkin massSkin = (MassSkin)o.skinId;
 					
 					// An unknown mass skin falls back to Default, and the neutral colour is
 					// applied after the fallback too. This assumes Default is always present in
 					// the cache.
-					if (gameBoardBase.massMaterialsCached.ContainsKey(msskinid))
+					if (gameBoardBase.massMaterialsCached.ContainsKey(massSkin))
 					{
-						massC.SetMaterial(gameBoardBase.massMaterialsCached[msskinid]);
+						massC.SetMaterial(gameBoardBase.massMaterialsCached[massSkin]);
 					}
 					else 
 					{
-						Debug.LogError("Mass material not found: " + msskinid);
-						msskinid = MassSkin.Default;
+						Debug.LogError("Mass material not found: " + massSkin);
+						massSkin = MassSkin.Default;
 						massC.SetMaterial(gameBoardBase.massMaterialsCached[MassSkin.Default]);
 					}
 
-					if (msskinid == MassSkin.Default) 
+					if (massSkin == MassSkin.Default) 
 					{
 						massC.SetNeutralMassColor(o.color);
 					}
@@ -1017,72 +1016,72 @@ public class GameBoard : MonoBehaviour
 
 	void ChangeMass(ChangeMass packet)
 	{
-		foreach (var i in packet.masses.Keys)
+		foreach (var id in packet.masses.Keys)
 		{
-			if (!_objects.ContainsKey(i))
+			if (!_objects.ContainsKey(id))
 			{
 				continue;
 			}
 
-			var l = _objects[i];
-			if (!(l is CellController))
+			var component = _objects[id];
+			if (!(component is CellController))
 			{
 				continue;
 			}
 
-			int inc = packet.masses[i];
-			CellController cc = l as CellController;
+			int mass = packet.masses[id];
+			CellController cc = component as CellController;
 			// The packet carries absolute masses, so only the difference is added. For example,
 			// current 40 and packet 55 gives AddMass(15).
-			cc.AddMass(inc - cc.GetMass());
+			cc.AddMass(mass - cc.GetMass());
 		}
 	}
 
 	private void RemoveObject(RemoveObject packet)
 	{
-		foreach (var i in packet.objIds)
+		foreach (var id in packet.objIds)
 		{
-			if (_objects.ContainsKey(i))
+			if (_objects.ContainsKey(id))
 			{
-				var l = _objects[i];
-				_objects.Remove(i);
+				var component = _objects[id];
+				_objects.Remove(id);
 
-				if (l is Food)
+				if (component is Food)
 				{
-					(l as Food).OnComplete();
+					(component as Food).OnComplete();
 				}
-				else if (l is PlayerController)
+				else if (component is PlayerController)
 				{
-					var c = l as CellController;
+					var c = component as CellController;
 					_me.RemoveCell(c);
 					_playersCells.Remove(c.ObjectId);
 					_sortedCells.Remove(c);
 					
 					// Other player cells may still hold the removed cell as a neighbour, so it is
 					// unlinked from all of them before being destroyed.
-					foreach (var j in _playersCells.Values)
+					foreach (var cell in _playersCells.Values)
 					{
-						j.RemoveNeighbour(c);
+						cell.RemoveNeighbour(c);
 					}
 					c.HideAndDestroy();
 
 				}
-				else if (l is VirusController)
+				else if (component is VirusController)
 				{
-					VirusController v = l as VirusController;
+					VirusController v = component as VirusController;
 					_virusCells.Remove(v.ObjectId);
 					_sortedCells.Remove(v);
 
-					foreach (var j in _playersCells.Values)
+					foreach (var cell in _playersCells.Values)
 					{
-						j.RemoveNeighbour(v);
+						cell.RemoveNeighbour(v);
 					}
 
 					v.HideAndDestroy();
 				}
-				else if (l is MassController)
+				else if (component is MassController)
 				{
-					var v = l as CellController;
+					var v = component as CellController;
 					_massCells.Remove(v.ObjectId);
 					v.HideAndDestroy();
 				}
@@ -1092,7 +1091,7 @@ public class GameBoard : MonoBehaviour
 				// Food still queued for FixedUpdate is dropped from the queue, so it is never made.
 				for (var queued = _foodToSpawn.First; queued != null; queued = queued.Next)
 				{
-					if (queued.Value.id == i)
+					if (queued.Value.id == id)
 					{
 						_foodToSpawn.Remove(queued);
 						break;
