@@ -748,7 +748,7 @@ public class GameBoard : MonoBehaviour
 	{
 		switch (packet.result)
 		{
-			case 0:
+			case AuthLoginResult.RESULT_OK:
 			{
 				NetworkManager.Instance.NetworkState = NetworkManager.NetState.ServerAuthed;
 				PurchaseManager.sync();
@@ -757,14 +757,14 @@ public class GameBoard : MonoBehaviour
 				Debug.Log("Player ID: " + _myPlayerId);
 				break;
 			}
-			case 1:
+			case AuthLoginResult.RESULT_WRONG_VERSION:
 			{
 				GameStartPanel.instance.SetTitle("Client outdated, Please update!");
 				UpdatePopup.Show();
 				Debug.LogError("Wrong version");
 				break;
 			}
-			case 2:
+			case AuthLoginResult.RESULT_UNKNOWN_ERROR:
 			{
 				Debug.Log("Unknown error");
 				break;
