@@ -10,7 +10,7 @@ public class BacteriaActor
   private int _myMass;
   private float _sumRadius;
   private int _myCount;
-  private List<CellController> _me = new List<CellController>();
+  private List<CellController> _cells = new List<CellController>();
   private float _maxRadius = 0.01f;
 
   /// <summary>
@@ -19,7 +19,7 @@ public class BacteriaActor
   /// </summary>
   public int GetId()
   {
-    foreach (var item in _me)
+    foreach (var item in _cells)
     {
       return ((PlayerController)item).OwnerId;
     }
@@ -28,24 +28,24 @@ public class BacteriaActor
 
   public void AddCell(CellController cell)
   {
-    _me.Add(cell);
+    _cells.Add(cell);
   }
 
   public void RemoveCell(CellController cell)
   {
-    _me.Remove(cell);
+    _cells.Remove(cell);
   }
 
   public void Clear()
   {
-    _me.Clear();
+    _cells.Clear();
   }
 
   public int Count
   {
     get
     {
-      return _me.Count;
+      return _cells.Count;
     }
   }
 
@@ -77,7 +77,7 @@ public class BacteriaActor
   {
     get
     {
-      return _me;
+      return _cells;
     }
   }
 
@@ -86,13 +86,13 @@ public class BacteriaActor
 	/// Largest per-axis (Chebyshev) offset of any cell from the given point, never below 0.01 so an
 	/// empty or single-cell group still gives a usable size.
 	/// </summary>
-	public float MyMaxDistance(Vector3 mass)
+	public float MyMaxDistance(Vector3 center)
 	{
     float max = 0.01f;
-		foreach (CellController item in _me)
+		foreach (CellController item in _cells)
 		{
-			float xdif = Mathf.Abs(mass.x - item.transform.position.x);
-			float ydif = Mathf.Abs(mass.y - item.transform.position.y);
+			float xdif = Mathf.Abs(center.x - item.transform.position.x);
+			float ydif = Mathf.Abs(center.y - item.transform.position.y);
       max = Mathf.Max(max, Mathf.Max(ydif, xdif));
 		}
     return max;
@@ -104,7 +104,7 @@ public class BacteriaActor
     // Reset before the loop so the maximum reflects only the current cells.
     _maxRadius = 0.01f;
 
-    foreach (CellController item in _me)
+    foreach (CellController item in _cells)
     {
       sum += item.GetMass();
       _maxRadius = Mathf.Max(_maxRadius, item.GetRadius());
@@ -112,16 +112,16 @@ public class BacteriaActor
 
     // The combined radius is recomputed only when total mass or cell count changed; otherwise the
     // cached value is returned.
-    if (_myMass != sum || _myCount != _me.Count)
+    if (_myMass != sum || _myCount != _cells.Count)
     {
-      _myCount = _me.Count;
+      _myCount = _cells.Count;
       _myMass = sum;
 
       // Radius of one circle holding the whole mass: mass 314 gives about 10.
       _sumRadius = Mathf.Sqrt(sum / Mathf.PI);
       // Split groups get up to 20% extra radius: 1 cell gives 1.0, 10 or more give 1.2, 5 cells
       // about 1.09.
-      float bonus = 1f + Mathf.InverseLerp(1f, 10f, (float)_me.Count) * 0.2f;
+      float bonus = 1f + Mathf.InverseLerp(1f, 10f, _cells.Count) * 0.2f;
       _sumRadius *= bonus;
     }
 
@@ -134,24 +134,24 @@ public class BacteriaActor
   public Vector3 MassCenter()
   {
     // A single cell is its own centre, which skips the division.
-    if (_me.Count == 1)
+    if (_cells.Count == 1)
     {
-      return _me[0].transform.position;
+      return _cells[0].transform.position;
     }
 
     // mass center
-    Vector3 totalMass = Vector3.zero;
-    float totalSimpleMass = 0f;
-    foreach (CellController item in _me)
+    Vector3 center = Vector3.zero;
+    float totalMass = 0f;
+    foreach (CellController item in _cells)
     {
-      totalSimpleMass += ((float)item.GetMass());
-      totalMass.x += item.transform.position.x * item.GetMass();
-      totalMass.y += item.transform.position.y * item.GetMass();
+      totalMass += item.GetMass();
+      center.x += item.transform.position.x * item.GetMass();
+      center.y += item.transform.position.y * item.GetMass();
     }
 
     // An empty group or zero total mass divides by zero and yields NaN components.
-    totalMass /= totalSimpleMass;
-    totalMass.z = 0f;
-    return totalMass;
+    center /= totalMass;
+    center.z = 0f;
+    return center;
   }
 }

@@ -65,38 +65,38 @@ public class GameBoardBase : MonoBehaviour
 	{
 		// Builds a throwaway actor only to reuse the mass-center and radius math; the cells are
 		// not registered anywhere.
-		BacteriaActor me = new BacteriaActor();
+		BacteriaActor actor = new BacteriaActor();
 		foreach(CellController c in cellList)
 		{
-			me.AddCell(c);
+			actor.AddCell(c);
 		}
-		me.RefreshRadius();
-		HandleCameraByActor(me);
+		actor.RefreshRadius();
+		HandleCameraByActor(actor);
 	}
 
-	public void HandleCameraByActor(BacteriaActor _me) //F1 подстраиваем камеру по BacteriaActor
+	public void HandleCameraByActor(BacteriaActor actor) //F1 подстраиваем камеру по BacteriaActor
 	{
 		// An empty actor has no mass center, so the camera stays where it is.
-		if(_me.Count == 0)
+		if(actor.Count == 0)
 		{
 			return;
 		}
 
-		Vector3 mc = _me.MassCenter();
-		mc.z = battleCamera.transform.position.z;
+		Vector3 massCenter = actor.MassCenter();
+		massCenter.z = battleCamera.transform.position.z;
 
-		_me.RefreshRadius();
+		actor.RefreshRadius();
 
 		// Minimum view grows with total size, e.g. SumRadius 10 gives 17 + 15 = 32.
-		float radiusDefined = 17 + _me.SumRadius * 1.5f;
+		float radiusDefined = 17 + actor.SumRadius * 1.5f;
 
 		// Widens enough to keep the farthest cell plus the largest radius on screen, with a 10%
 		// margin.
-		float aliveMaxDistance = _me.MyMaxDistance(mc) * 1.1f + _me.MaxRadius;
+		float aliveMaxDistance = actor.MyMaxDistance(massCenter) * 1.1f + actor.MaxRadius;
 		// Frame-rate scaled lerp eases zoom instead of snapping; at 60 fps each frame covers about
 		// 5% of the gap.
 		battleCamera.orthographicSize = Mathf.Lerp(battleCamera.orthographicSize, Mathf.Max(radiusDefined, aliveMaxDistance), Time.deltaTime * 3);
-		battleCamera.transform.position = Vector3.Lerp(battleCamera.transform.position, mc, Time.deltaTime * 4);
+		battleCamera.transform.position = Vector3.Lerp(battleCamera.transform.position, massCenter, Time.deltaTime * 4);
 
 		// Background moves at 1/25 of the camera to give a parallax effect.
 		background.transform.position = new Vector3(battleCamera.transform.position.x / 25, battleCamera.transform.position.y / 25, background.transform.position.z);
