@@ -183,8 +183,8 @@ public class GameBoardTutorial : MonoBehaviour
 		// handlers leak after the tutorial closes.
 		ObjectEater.Instance.EatObjectHandler += OnEatObject;
 
-		TouchManager.Instance.OnDoubleClickShoot += __OnShoot;
-		TouchManager.Instance.OnDoubleClickSplit += __OnSplit;
+		TouchManager.Instance.OnDoubleClickShoot += OnDoubleClickShoot;
+		TouchManager.Instance.OnDoubleClickSplit += OnDoubleClickSplit;
 
 		SplitButton.Instance.ModeSwitchHandler += OnSplitButtonClick;
 
@@ -194,38 +194,38 @@ public class GameBoardTutorial : MonoBehaviour
 	{
 		ObjectEater.Instance.EatObjectHandler -= OnEatObject;
 		
-		TouchManager.Instance.OnDoubleClickShoot -= __OnShoot;
-		TouchManager.Instance.OnDoubleClickSplit -= __OnSplit;
+		TouchManager.Instance.OnDoubleClickShoot -= OnDoubleClickShoot;
+		TouchManager.Instance.OnDoubleClickSplit -= OnDoubleClickSplit;
 
 		SplitButton.Instance.ModeSwitchHandler -= OnSplitButtonClick;
 	}
 
 
-	private void __OnShoot(Vector2 _worldPoint)
+	private void OnDoubleClickShoot(Vector2 worldPoint)
 	{
 		// Lets scripted steps mute double-tap input while the split and feed buttons still work.
 		if(!touchManagerDoubleClickFlag)
 			return;
 		
-		OnShoot(_worldPoint);
+		OnShoot(worldPoint);
 	}
 	
-	private void __OnSplit(Vector2 _worldPoint)
+	private void OnDoubleClickSplit(Vector2 worldPoint)
 	{
 		if(!touchManagerDoubleClickFlag)
 			return;
 		
-		OnSplit(_worldPoint);
+		OnSplit(worldPoint);
 	}
 	
-	public void OnSplit(Vector2 _worldPoint) //e. split bacteria
+	public void OnSplit(Vector2 worldPoint) //e. split bacteria
 	{
-		Split(_worldPoint);
+		Split(worldPoint);
 	}
 
-	public void OnShoot(Vector2 _worldPoint) //e. shoot
+	public void OnShoot(Vector2 worldPoint) //e. shoot
 	{
-		ShootMass(_worldPoint);
+		ShootMass(worldPoint);
 	}
 	
 	private void OnSplitButtonClick() {
@@ -690,10 +690,10 @@ public class GameBoardTutorial : MonoBehaviour
 	/// Pulls cells of one actor apart when overlapping and together when spread out; values are
 	/// recomputed from zero every frame.
 	/// </summary>
-	private void UpdatePlayerPhysics(BacteriaActor selfActor)
+	private void UpdatePlayerPhysics(BacteriaActor actor)
 	{
 		//Дроби
-		foreach(var item in selfActor.Parts)
+		foreach(var item in actor.Parts)
 		{
 			CellPhysicsData itemInfo = physicsData[item.ObjectId];
 			itemInfo.repulsionNormal = Vector2.zero;
@@ -701,13 +701,13 @@ public class GameBoardTutorial : MonoBehaviour
 			itemInfo.repulsionAcceleration = 0;
 		}
 
-		foreach(var item in selfActor.Parts)
+		foreach(var item in actor.Parts)
 		{
 			float itemRadius = item.GetRadius();
 			
 			CellPhysicsData itemInfo = physicsData[item.ObjectId];
 			
-			foreach(var item2 in selfActor.Parts)
+			foreach(var item2 in actor.Parts)
 			{
 				float item2Radius = item2.GetRadius();
 
@@ -726,7 +726,7 @@ public class GameBoardTutorial : MonoBehaviour
 			}
 		}
 		
-		foreach(var item in selfActor.Parts)
+		foreach(var item in actor.Parts)
 		{
 			CellPhysicsData itemInfo = physicsData[item.ObjectId];
 			if(itemInfo.repulsionNormal != Vector2.zero) {
@@ -737,7 +737,7 @@ public class GameBoardTutorial : MonoBehaviour
 		}
 
 		//Притягивания
-		foreach(var item in selfActor.Parts)
+		foreach(var item in actor.Parts)
 		{
 			CellPhysicsData itemInfo = physicsData[item.ObjectId];
 			itemInfo.attractionNormal = Vector2.zero;
@@ -745,13 +745,13 @@ public class GameBoardTutorial : MonoBehaviour
 			itemInfo.attractionAcceleration = 0;
 		}
 		
-		foreach(var item in selfActor.Parts)
+		foreach(var item in actor.Parts)
 		{
 			float itemRadius = item.GetRadius();
 			
 			CellPhysicsData itemInfo = physicsData[item.ObjectId];
 			
-			foreach(var item2 in selfActor.Parts)
+			foreach(var item2 in actor.Parts)
 			{
 				float item2Radius = item2.GetRadius();
 				
@@ -769,7 +769,7 @@ public class GameBoardTutorial : MonoBehaviour
 			}
 		}
 		
-		foreach(var item in selfActor.Parts)
+		foreach(var item in actor.Parts)
 		{
 			CellPhysicsData itemInfo = physicsData[item.ObjectId];
 			if(itemInfo.attractionNormal != Vector2.zero) {
@@ -846,9 +846,9 @@ public class GameBoardTutorial : MonoBehaviour
 
 		HandleCamera();
 
-		foreach(BacteriaActor _actor in actorCache.Values)
+		foreach(BacteriaActor actor in actorCache.Values)
 		{
-			UpdatePlayerPhysics(_actor);
+			UpdatePlayerPhysics(actor);
 		}
 
 		// Uses the fixed step inside Update, so simulation speed follows frame rate.
