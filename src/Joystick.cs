@@ -58,9 +58,9 @@ public class Joystick : MonoBehaviour, IEventSystemHandler, IDragHandler, IEndDr
 		}
 	}
 
-	public void EnableEvents(bool b)
+	public void EnableEvents(bool enable)
 	{
-		enableEventsFlag = b;
+		enableEventsFlag = enable;
 	}
 
 	public void OnEndDrag(PointerEventData pointer)
@@ -178,9 +178,9 @@ public class Joystick : MonoBehaviour, IEventSystemHandler, IDragHandler, IEndDr
 	}
 
 
-	public static void SetHandBrake(bool h)
+	public static void SetHandBrake(bool handBrake)
 	{
-		_instance._handBrake = h;
+		_instance._handBrake = handBrake;
 	}
 
 	/// <summary>

@@ -137,13 +137,13 @@ public class MouseInputManager : MonoBehaviour
 		}
 	}
 
-	public void EnableSplitEvents(bool b)
+	public void EnableSplitEvents(bool enable)
 	{
-		enableSplitEventsFlag = b;
+		enableSplitEventsFlag = enable;
 	}
 
-	public void EnableShootEvents(bool b)
+	public void EnableShootEvents(bool enable)
 	{
-		enableShootEventsFlag = b;
+		enableShootEventsFlag = enable;
 	}
 }

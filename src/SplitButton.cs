@@ -30,14 +30,14 @@ public class SplitButton : MonoBehaviour
 		RefreshSwappedPosition(SettingsManager.controlSwap);
 	}
 
-	public void EnableSplitEvents(bool b)
+	public void EnableSplitEvents(bool enable)
 	{
-		enableSplitEventsFlag = b;
+		enableSplitEventsFlag = enable;
 	}
 
-	public void EnableSwitchEvents(bool b)
+	public void EnableSwitchEvents(bool enable)
 	{
-		enableSwitchEventsFlag = b;
+		enableSwitchEventsFlag = enable;
 	}
 
 	public void SetMassShootMode()

@@ -20,8 +20,8 @@ public class TouchManager : MonoBehaviour, IPointerClickHandler, IDragHandler, I
         get { return _instance; }
     }
 
-    public Action<Vector2> OnDoubleClickSplit = Vector2 => { };
-    public Action<Vector2> OnDoubleClickShoot = Vector2 => { };
+    public Action<Vector2> OnDoubleClickSplit = point => { };
+    public Action<Vector2> OnDoubleClickShoot = point => { };
 
     /// <summary>
     /// Keeps only the first instance; later ones log a warning and are destroyed.
