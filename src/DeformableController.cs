@@ -13,7 +13,7 @@ public class DeformableController : CellController
     private MeshFilter _meshFilter;
     private List<Vector3> _vertsCurrent = new List<Vector3>();
     private VertMoveInfo[] _vertsMoveInfo;
-    private float _deformationTImeout = 0;
+    private float _deformationTimeout = 0;
     protected Dictionary<Collider2D, BorderSide> _collideBorder = new Dictionary<Collider2D, BorderSide>();
     protected Collider2D[] _colliderBorderCache = new Collider2D[0];
     public enum BorderSide { Left, Right, Top, Bottom }
@@ -128,10 +128,10 @@ public class DeformableController : CellController
             float currX = transform.position.x + vert.localVertPosition.x;
             float currY = transform.position.y + vert.localVertPosition.y;
             #region collideWith
-            var fromInd = collideWith.GetEnumerator();
-            while (fromInd.MoveNext())
+            var neighbours = collideWith.GetEnumerator();
+            while (neighbours.MoveNext())
             {
-                CellController cell = fromInd.Current.Value;
+                CellController cell = neighbours.Current.Value;
                 float tdx = cell.transform.position.x - currX;
                 float tdy = cell.transform.position.y - currY;
                 float distSqr = tdx * tdx + tdy * tdy;
@@ -207,11 +207,11 @@ public class DeformableController : CellController
         base.Update();
         // Deformation is throttled to about once every 0.06 s and runs only while the cell is
         // visible.
-        _deformationTImeout -= Time.deltaTime;
-        if (_visible && _deformationTImeout <= 0)
+        _deformationTimeout -= Time.deltaTime;
+        if (_visible && _deformationTimeout <= 0)
         {
             HandleDeformation(Config.DEFORMATION_CALCULATION_DELAY);
-            _deformationTImeout = Config.DEFORMATION_CALCULATION_DELAY;
+            _deformationTimeout = Config.DEFORMATION_CALCULATION_DELAY;
         }
     }
 
