@@ -23,9 +23,7 @@ public class LayerChanger
     }
 
     public void SetLayerRecursively<T>(List<T> cells, int layer) where T: CellController {
-        CellController cell;
-        foreach ( T t in cells) {
-            cell = t as CellController;
+        foreach ( T cell in cells) {
             SetLayerRecursively(cell.gameObject.transform, layer);
         }
     }
@@ -51,9 +49,7 @@ public class LayerChanger
 
     public void RestoreLayerRecursively() {
         foreach ( KeyValuePair<Transform, int> item in layerSave) {
-            Transform t = item.Key;
-            int curLayer = item.Value;
-            t.gameObject.layer = curLayer;
+            item.Key.gameObject.layer = item.Value;
         }
         // Clearing lets the same instance be used again for the next set and restore.
         layerSave.Clear();
