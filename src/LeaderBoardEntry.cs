@@ -127,11 +127,11 @@ public class LeaderBoardEntry : MonoBehaviour, IPointerClickHandler
         LightTween.ScaleTo(gameObject, LightTween.Hash("scale", Vector3.one, "time", .2f, "easetype", LightTween.EaseType.easeInBack));
         if (animateButton)
         {
-            Action oac1 = () =>
+            Action hideButton = () =>
             {
                 plusButton.gameObject.SetActive(false);
             };
-            LightTween.ScaleTo(plusButton.gameObject, LightTween.Hash("scale", Vector3.zero, "time", .2f, "easetype", LightTween.EaseType.easeInBack, "completeaction", oac1));
+            LightTween.ScaleTo(plusButton.gameObject, LightTween.Hash("scale", Vector3.zero, "time", .2f, "easetype", LightTween.EaseType.easeInBack, "completeaction", hideButton));
         }
         selected = null;
     }

@@ -102,8 +102,8 @@ public class MarkerManager : MonoBehaviour {
 				markers[key].gameObject.SetActive(true);
 			}
 
-		    Vector2 worldPoint = BattleCamera.WorldToScreenPoint(position);
-            Vector2 canvasPoint = ConvertScreenToRect(worldPoint);
+		    Vector2 screenPoint = BattleCamera.WorldToScreenPoint(position);
+            Vector2 canvasPoint = ConvertScreenToRect(screenPoint);
             var point = FindBorderIntersect(canvasPoint);
             markers[key].rectTransform.anchoredPosition = point;
 

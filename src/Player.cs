@@ -46,11 +46,11 @@ public class Player {
 		get { return id == GameBoard.playerId; }
 	}
 
-	private string withClanTag(string n, string color) {
+	private string withClanTag(string nick, string color) {
 		if (clanId == 0 || string.IsNullOrEmpty(clanTag))
-			return n;
+			return nick;
 
-		return string.Format("<color={0}>{1}</color><color=black>|</color>{2}", color, clanTag, n);
+		return string.Format("<color={0}>{1}</color><color=black>|</color>{2}", color, clanTag, nick);
 	}
 
 }
