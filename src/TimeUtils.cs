@@ -3,7 +3,6 @@
  * seconds into a short label in its largest units.
  */
 using UnityEngine;
-using UnityEngine;
 using System;
 
 public static class TimeUtils
