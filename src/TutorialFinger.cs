@@ -36,17 +36,17 @@ public class TutorialFinger : MonoBehaviour {
 		Vector3 fromPosition = new Vector3();
 		Vector3 toPosition = new Vector3();
 		if (side == TutorialFinger.Side.UP) {
-			Vector3 upRightCorner = corners[1];
-			Vector3 upLeftCorner = corners[2];
-			Vector3 center = (upLeftCorner + upRightCorner) / 2;
+			Vector3 upLeftCorner = corners[1];
+			Vector3 upRightCorner = corners[2];
+			Vector3 center = (upRightCorner + upLeftCorner) / 2;
 			// Starts 1.5 finger heights past the edge and moves to 0.5 heights, so the tip touches
 			// without covering it.
 			fromPosition = center + new Vector3(0, (fingerHeight + fingerHeight / 2), 0);
 			toPosition = center + new Vector3(0, fingerHeight / 2, 0);
 		} else if (side == TutorialFinger.Side.DOWN) {
-			Vector3 downRightCorner = corners[0];
-			Vector3 downLeftCorner = corners[3];
-			Vector3 center = (downRightCorner + downLeftCorner) / 2;
+			Vector3 downLeftCorner = corners[0];
+			Vector3 downRightCorner = corners[3];
+			Vector3 center = (downLeftCorner + downRightCorner) / 2;
 			// UP never resets the rotation, so a rotation left over from another side carries
 			// over.
 			base.transform.rotation = Quaternion.Euler(0, 0, 180);
@@ -60,9 +60,9 @@ public class TutorialFinger : MonoBehaviour {
 			fromPosition = center + new Vector3((fingerWidth + fingerWidth / 2), 0, 0);
 			toPosition = center + new Vector3(fingerWidth / 2, 0, 0);
 		} else if (side == TutorialFinger.Side.LEFT) {
-			Vector3 upLeftCorner = corners[0];
-			Vector3 downLeftCorner = corners[1];
-			Vector3 center = (upLeftCorner + downLeftCorner) / 2;
+			Vector3 downLeftCorner = corners[0];
+			Vector3 upLeftCorner = corners[1];
+			Vector3 center = (downLeftCorner + upLeftCorner) / 2;
 			base.transform.rotation = Quaternion.Euler(0, 0, 90);
 			fromPosition = center - new Vector3((fingerWidth + fingerWidth / 2), 0, 0);
 			toPosition = center - new Vector3(fingerWidth / 2, 0, 0);
