@@ -37,19 +37,19 @@ public class TutorialClickWarning : MonoBehaviour {
 		if (lightTween != null) {
 			Destroy(lightTween);
 		}
-		Color color0 = this.baseColor;
-		color0.a = 0f;
+		Color fadedColor = this.baseColor;
+		fadedColor.a = 0f;
 		// The position comes from the board camera and is then mapped into the canvas through
 		// uiCam.
-		Vector2 vector = TouchManager.Instance.BoardCamera.WorldToScreenPoint(worldPosition);
-		Debug.Log("Warn: " + worldPosition + " " + vector);
-		base.GetComponent<RectTransform>().anchoredPosition = this.ConvertScreenToRect(vector);
+		Vector2 screenPoint = TouchManager.Instance.BoardCamera.WorldToScreenPoint(worldPosition);
+		Debug.Log("Warn: " + worldPosition + " " + screenPoint);
+		base.GetComponent<RectTransform>().anchoredPosition = this.ConvertScreenToRect(screenPoint);
 		this.graphicComponent.color = this.baseColor;
 		System.Action completeAction = delegate {
 			this.Hide();
 		};
 		// Fades to fully transparent over 0.6 s, then hides itself.
-		LightTween.ColorTo(base.gameObject, LightTween.Hash("color", color0, "time", 0.6f, "colortype", LightTween.ColorType.graphic, "completeaction", completeAction));
+		LightTween.ColorTo(base.gameObject, LightTween.Hash("color", fadedColor, "time", 0.6f, "colortype", LightTween.ColorType.graphic, "completeaction", completeAction));
 	}
 
 	private Vector2 ConvertScreenToRect(Vector2 pos) {
