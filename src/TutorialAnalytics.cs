@@ -37,11 +37,11 @@ public class TutorialAnalytics {
 	}
 
 	/// <summary>
-	/// Arms the one-shot report; scenesCount is stored as the index that counts as completion.
+	/// Arms the one-shot report; finalSceneId is stored as the index that counts as completion.
 	/// </summary>
-	public void PrepareAnalytics(int scenesCount) {
+	public void PrepareAnalytics(int finalSceneId) {
 		PlayerPrefs.SetInt(TUTORIAL_ANALYTICS_SEND, 0);
-		PlayerPrefs.SetInt(TUTORIAL_ANALYTICS_FINAL_SCENE_ID, scenesCount);
+		PlayerPrefs.SetInt(TUTORIAL_ANALYTICS_FINAL_SCENE_ID, finalSceneId);
 	}
 
 	public void SceneAnalytics(int sceneIndex, float timeSec) {
