@@ -81,7 +81,7 @@ public class TutorialEatScene : ITutorialScene {
 			for (int i = 0; i < count; i++) {
 				Vector2 center = gameBoardTutorial.Me.MassCenter().ToVector2();
 				Vector2 vec = Vector2Extension.Rotate(new Vector2(0, 1), UnityEngine.Random.value * 360f);
-				Food f = gameBoardTutorial.MakeFood(center + vec * (gameBoardTutorial.Me.MaxRadius * 2.5f + UnityEngine.Random.value * 80f));
+				gameBoardTutorial.MakeFood(center + vec * (gameBoardTutorial.Me.MaxRadius * 2.5f + UnityEngine.Random.value * 80f));
 			}
 			yield return new WaitForSeconds(0.1f);
 		}

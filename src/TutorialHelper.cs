@@ -10,7 +10,7 @@ public class TutorialHelper {
 		Canvas canvas = gameObj.AddComponent<Canvas>();
 		canvas.overrideSorting = true;
 		canvas.sortingLayerName = "UI";
-		GraphicRaycaster raycaster = gameObj.AddComponent<GraphicRaycaster>();
+		gameObj.AddComponent<GraphicRaycaster>();
 	}
 
 	/// <summary>

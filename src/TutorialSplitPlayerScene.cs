@@ -19,7 +19,7 @@ public class TutorialSplitPlayerScene : ITutorialScene {
 		gameBoardTutorial.EnableMoving = false;
 		Joystick.Reset();
 		// A 300-mass player against a 100-mass actor 20 units away, so one split can swallow it.
-		BacteriaActor me = gameBoardTutorial.MakeMe(300, Vector3.zero);
+		gameBoardTutorial.MakeMe(300, Vector3.zero);
 		otherBacteria = gameBoardTutorial.MakeActor(100, new Vector2(20f, 0f), gameBoardTutorial.actorDefaultSkin);
 		TutorialFadePanel.ShowPlayerSplitPanel();
 		TutorialFadePanel.Instance.SplitPlayerPanelOKButtonClickHandler += OnSplitPlayerPanelOKButton;

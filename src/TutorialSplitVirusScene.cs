@@ -36,7 +36,7 @@ public class TutorialSplitVirusScene : ITutorialScene {
         // Sizes and x offsets fix the layout: the player at the origin, the virus 22 units right
         // and the larger actor 50 units right, so shots aimed at the virus travel toward the other
         // actor.
-        BacteriaActor me = gameBoardTutorial.MakeMe( 190, Vector3.zero);
+        gameBoardTutorial.MakeMe( 190, Vector3.zero);
         virus = gameBoardTutorial.MakeVirus(100, new Vector2(22f, 0));
         otherBacteria = gameBoardTutorial.MakeActor(300, new Vector2(50f, 0), gameBoardTutorial.actorDefaultSkin);
 
