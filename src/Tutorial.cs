@@ -104,8 +104,7 @@ public class Tutorial : MonoBehaviour
                 float startSceneTime = Time.time;
                 scene.Setup(delegate (bool next) {
                     SceneFinishHandler();
-                    float current = Time.time;
-                    float diff = current - startSceneTime;
+                    float diff = Time.time - startSceneTime;
                     tutorialAnalytics.SceneAnalytics(curSceneIndex, diff);
                     nextSceneIndex++;
                     // Ends after the last step or when a step finishes with false, as Skip does.
