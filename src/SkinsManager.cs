@@ -237,7 +237,7 @@ public class SkinsManager : MonoBehaviour
 
 	public static int GetMaterialId()
 	{
-		return (int)SkinsManager.currentSkin.currentMaterialId;
+		return SkinsManager.currentSkin.currentMaterialId;
 	}
 
 	public static Color32 GetSkinColor()
@@ -257,9 +257,7 @@ public class SkinsManager : MonoBehaviour
 			skin = instance.skinsCached[0];
 		}
 		// Unknown skin ids render with skin 0's materials.
-		var mat = skin.GetCopyOfMaterial(matId, color);
-
-		return mat;
+		return skin.GetCopyOfMaterial(matId, color);
 	}
 
 	public static Color GetNickColor(int skinId)
