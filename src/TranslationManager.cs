@@ -8,7 +8,6 @@
  * keys that already begin with "@".
  */
 using UnityEngine;
-using UnityEngine;
 using System.Collections.Generic;
 using System;
 
