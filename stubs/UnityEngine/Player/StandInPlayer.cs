@@ -108,37 +108,37 @@ namespace UnityEngine
             StringBuilder output = new StringBuilder();
             try
             {
-                List<string> a = Split(command);
-                string verb = a.Count > 0 ? a[0] : "";
+                List<string> words = Split(command);
+                string verb = words.Count > 0 ? words[0] : "";
                 switch (verb)
                 {
                     case "screen":
                         PrintScreen(output);
                         break;
                     case "click":
-                        Click(Resolve(Arg(a, 1)));
+                        Click(Resolve(Arg(words, 1)));
                         break;
                     case "type":
-                        TypeText(Resolve(Arg(a, 1)), string.Join(" ", a.GetRange(2, Math.Max(0, a.Count - 2))));
+                        TypeText(Resolve(Arg(words, 1)), string.Join(" ", words.GetRange(2, Math.Max(0, words.Count - 2))));
                         break;
                     case "key":
                         KeyCode key;
-                        if (!Enum.TryParse(Arg(a, 1), true, out key) || !Enum.IsDefined(typeof(KeyCode), key) || char.IsDigit(Arg(a, 1)[0]))
+                        if (!Enum.TryParse(Arg(words, 1), true, out key) || !Enum.IsDefined(typeof(KeyCode), key) || char.IsDigit(Arg(words, 1)[0]))
                         {
-                            throw new ArgumentException("unknown key " + Arg(a, 1));
+                            throw new ArgumentException("unknown key " + Arg(words, 1));
                         }
                         Input.Press(key);
                         Tick();
                         Tick();
                         break;
                     case "drag":
-                        Drag(Resolve(Arg(a, 1)), Number(Arg(a, 2)), Number(Arg(a, 3)));
+                        Drag(Resolve(Arg(words, 1)), Number(Arg(words, 2)), Number(Arg(words, 3)));
                         break;
                     case "mouse":
-                        Input.mousePosition = new Vector3(Number(Arg(a, 1)), Number(Arg(a, 2)), 0f);
+                        Input.mousePosition = new Vector3(Number(Arg(words, 1)), Number(Arg(words, 2)), 0f);
                         break;
                     case "wait":
-                        Wait(Number(Arg(a, 1)));
+                        Wait(Number(Arg(words, 1)));
                         break;
                     case "quit":
                         Application.Quit();
@@ -183,13 +183,13 @@ namespace UnityEngine
             return res;
         }
 
-        static string Arg(List<string> a, int i)
+        static string Arg(List<string> words, int i)
         {
-            if (i >= a.Count)
+            if (i >= words.Count)
             {
                 throw new ArgumentException("missing argument");
             }
-            return a[i];
+            return words[i];
         }
 
         static float Number(string s)
@@ -291,13 +291,13 @@ namespace UnityEngine
             return new List<T>();
         }
 
-        static PointerEventData Pointer(Vector2 pos, Vector2 press, Vector2 delta, GameObject press_)
+        static PointerEventData Pointer(Vector2 pos, Vector2 pressPosition, Vector2 delta, GameObject pointerPress)
         {
             PointerEventData e = new PointerEventData(EventSystem.current);
             e.position = pos;
-            e.pressPosition = press;
+            e.pressPosition = pressPosition;
             e.delta = delta;
-            e.pointerPress = press_;
+            e.pointerPress = pointerPress;
             e.clickCount = 1;
             e.clickTime = Time.unscaledTime;
             e.eligibleForClick = true;
