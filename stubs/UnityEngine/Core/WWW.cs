@@ -63,7 +63,7 @@ namespace UnityEngine
 
         public readonly string url;
 
-        public WWW(string url) : this(url, (WWWForm)null)
+        public WWW(string url) : this(url, null)
         {
         }
 
