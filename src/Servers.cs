@@ -32,7 +32,7 @@ public class ClusterEntry
             int id = sNode["server_id"].AsInt;
             int serverProtocol = sNode["protocol"].AsInt;
 
-			if (serverProtocol > 19)
+			if (serverProtocol > Config.BUNDLE_CODE)
 			{
 				Debug.LogWarning("Inconsistent server " + id + " protocol: " + serverProtocol);
 			}
